@@ -3973,6 +3973,40 @@ namespace Alravia.Data
 			rv.numericValue = 0;
 			return rv.numericValue;
 		}
+		private DateTime convertVariableToDate (AlraviaVariable rv)
+		{
+			if (rv.dataType == 'D')
+			{
+				return rv.dateValue;
+			}
+			if (rv.dataType == 'C')
+			{
+				rv.dateValue = AlraviaVariable.stringToDate (rv.characterValue);
+				return rv.dateValue;
+			}
+			rv.dateValue = AlraviaMinLibrary.NULLDATE;
+			return rv.dateValue;
+		}
+		private void convertValueToVariable (AlraviaVariable rv)
+		{
+			string s = AlraviaSupportClass.ConvertToString (rv.value_Renamed, 0, 0, AlraviaMinLibrary.strlen (rv.value_Renamed));
+			if (rv.dataType == 'N')
+			{
+				rv.numericValue = AlraviaMinLibrary.atof (rv.value_Renamed);
+				return ;
+			}
+			if (rv.dataType == 'L')
+			{
+				rv.logicalValue = s.Length > 0 && "TtYy".IndexOf (s[0]) >= 0;
+				return ;
+			}
+			if (rv.dataType == 'D')
+			{
+				rv.dateValue = s.Trim ().Length == 0 ? AlraviaMinLibrary.NULLDATE : stod (rv.value_Renamed);
+				return ;
+			}
+			rv.characterValue = s;
+		}
 		private DateTime stod (byte[] buffer)
 		{
 			int day = AlraviaMinLibrary.getDayBytes (buffer);

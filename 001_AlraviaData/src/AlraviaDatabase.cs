@@ -70,7 +70,7 @@ namespace Alravia.Data
             // guard against it being missing.
             kaleidoscope = new AlraviaKaleidoscope(this);
             // productID is static, so every instance in the process sets the same value.
-            Alravia.AlraviaServerInterface.productID = "DAO"; // Static
+            Alravia.Data.AlraviaServerInterface.productID = "DAO"; // Static
             nodeName = "";
         }
 
@@ -85,7 +85,7 @@ namespace Alravia.Data
         public AlraviaDatabase(String connectionString)
         {
             kaleidoscope = new AlraviaKaleidoscope(this);
-            Alravia.AlraviaServerInterface.productID = "DAO"; // Static
+            Alravia.Data.AlraviaServerInterface.productID = "DAO"; // Static
             nodeName = "";
             // The object is connected during construction, so failures surface here rather than on
             // a later Open call.

@@ -1047,6 +1047,96 @@ namespace Alravia.Data
 			}
 		}
 
+		/// <summary>
+		/// Evaluates an expression on the server into rv.
+		/// </summary>
+		public int evaluate(int port, string expression, AlraviaVariable rv)
+		{
+			pkt_argv[0] = "EVALUATE";
+			pkt_argv[1] = expression;
+			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
+			return getVariable(port, rv);
+		}
+
+		/// <summary>
+		/// Gets a property value of an object in the server into rv.
+		/// </summary>
+		public int getProperty(int port, int objectId, string propname, AlraviaVariable rv)
+		{
+			pkt_argv[0] = "GETPROPERTY";
+			pkt_argv[1] = objectId.ToString();
+			pkt_argv[2] = propname;
+			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
+			return getVariable(port, rv);
+		}
+
+		/// <summary>
+		/// Calls a method of an object in the server; its result goes into rv.
+		/// </summary>
+		public int callMethod(int port, int objectId, string methodname, int argc, string[] args, AlraviaVariable rv)
+		{
+			pkt_argv[0] = "CALLMETHOD";
+			pkt_argv[1] = objectId.ToString();
+			pkt_argv[2] = methodname;
+			pkt_argv[3] = argc.ToString();
+			for (int i = 0; i < argc; i++)
+			{
+				pkt_argv[4 + i] = args[i];
+			}
+			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4 + argc, pkt_argv);
+			return getVariable(port, rv);
+		}
+
+		/// <summary>
+		/// Sends the command packet and reads the value of its OK reply, in the form
+		/// that setMemoryVariable sends ("N:12.5", "L:True", "C:text", "D:" and an RFC 1123 date).
+		/// </summary>
+		private int getVariable(int port, AlraviaVariable rv)
+		{
+			int status = sendpkt(port, pkt, TRUE_Renamed);
+			string value = getpkt_argument(pkt, 0);
+			if (status != PKT_TYPE_OK || value == null || value.Length < 2 || value[1] != ':')
+			{
+				return -1;
+			}
+			char type = value[0];
+			value = value.Substring(2);
+			System.Globalization.CultureInfo invariant = System.Globalization.CultureInfo.InvariantCulture;
+			try
+			{
+				if (type == 'N')
+				{
+					rv.numericValue = Double.Parse(value, invariant);
+					int point = value.IndexOf('.');
+					rv.decimals = point < 0 ? 0 : value.Length - point - 1;
+					rv.width = Math.Max(value.Length, 10);
+				}
+				else if (type == 'L')
+				{
+					rv.logicalValue = value.ToUpper().Equals("TRUE");
+				}
+				else if (type == 'C')
+				{
+					rv.characterValue = value;
+					rv.width = value.Length;
+				}
+				else if (type == 'D')
+				{
+					rv.dateValue = value.Trim().Length == 0 ? AlraviaMinLibrary.NULLDATE : DateTime.ParseExact(value, "r", invariant);
+				}
+				else
+				{
+					return -1;
+				}
+			}
+			catch (FormatException)
+			{
+				return -1;
+			}
+			rv.dataType = type;
+			return 0;
+		}
+
 
 
 		/// <summary>

@@ -112,6 +112,21 @@ namespace Alravia.Data
 		{
 		}
 
+		public AlraviaVariable(string varname, DateTime val)
+		{
+			dataType = 'D';
+			logicalValue = false;
+			numericValue = 0;
+			dateValue = val;
+			characterValue = new string("".ToCharArray());
+			expression = new string("".ToCharArray());
+			width = 8;
+			decimals = 0;
+			fieldptr = null;
+			value_Renamed = null;
+			name = new string(varname.ToCharArray());
+		}
+
 		public AlraviaVariable(string varname, bool val)
 		{
 			dataType = 'L';
