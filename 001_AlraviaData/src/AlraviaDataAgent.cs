@@ -272,7 +272,7 @@ namespace Alravia.Data
 		}
 		public string getConnectErrorMessage ()
 		{
-			return rsi.connectErrorMessage ();
+			return connecterrmsg;
 		}
 		public bool connectGateway (string servertype, string nodename, string username, string password, string database)
 		{

@@ -200,6 +200,9 @@ namespace Alravia.Data
             connected_username = username;
             connected_password = password;
             connected_database = database;
+            this.nodeName = nodename;
+            this.userName = username;
+            this.password = password;
             AlraviaKaleidoscope connection = null;
 
             // Set options on kaleidoscope
