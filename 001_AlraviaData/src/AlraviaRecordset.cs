@@ -26,6 +26,7 @@ namespace Alravia.Data
 				if(value != null)
 				{
 					m_connection = value;
+					dai = value;
 					// Setting a connection replaces the engine used by every call. Setting null
 					// clears only the connection and leaves the current engine in place.
 					kaleidoscope = (AlraviaKaleidoscope) m_connection.getKaleidoscope();
@@ -427,6 +428,7 @@ namespace Alravia.Data
 		public AlraviaRecordset(AlraviaDatabase uas, String source, string type, string options, int workarea)
 		{
 			init();
+			dai = uas;
 			kaleidoscope = (AlraviaKaleidoscope) uas.getKaleidoscope();
 			dataSource = source;
 			dataSourceType = type;
@@ -1505,6 +1507,8 @@ namespace Alravia.Data
 				this.moveNext();
 				if(this.getEof())
 				{
+					// The row just read counts.
+					r++;
 					break;
 				}
 			}
@@ -1974,9 +1978,9 @@ namespace Alravia.Data
 			Object[] array = new Object[n];
 			for(int i = 0; i < n; ++i)
 			{
-				// scatter passes i+1, and getFieldValue(int) goes through fieldName, which adds 1
-				// again, so the array starts at the engine's second field.
-				array[i] = this.getFieldValue(i + 1);
+				// getFieldValue(int) takes the 0-based position, as fieldName does, and gives the
+				// bound variable itself, which the next move overwrites; the array keeps a copy.
+				array[i] = new AlraviaVariable(this.getFieldValue(i));
 			}
 			return array;
 		}
@@ -1996,9 +2000,8 @@ namespace Alravia.Data
 			int n = array.Length;
 			for(int i = 0; i < n; ++i)
 			{
-				// gather writes array[i] to position i+1, with the same offset as scatter, so the
-				// two match each other.
-				this.setFieldValue(i + 1, array[i]);
+				// gather writes array[i] to position i, as scatter reads it.
+				this.setFieldValue(i, array[i]);
 			}
 		}
 
@@ -3230,8 +3233,8 @@ namespace Alravia.Data
 
 			if(dataSource.Length != 0)
 			{
-				// With no database set on this recordset, the database is taken from dai, which
-				// init leaves null.
+				// With no database set on this recordset, the database is taken from dai, the
+				// database that the constructor or the connection property hands in.
 				if(this.database.Length == 0)
 				{
 					String db = this.dai.getDatabase();
@@ -3452,7 +3455,7 @@ namespace Alravia.Data
 		private AlraviaKaleidoscope getKaleidoscope()
 		{
 			// The engine is fetched lazily from dai. This throws while dai is null, which is its
-			// state after init.
+			// state after init until a database is handed in.
 			if(kaleidoscope == null)
 			{
 				kaleidoscope = (AlraviaKaleidoscope) dai.getKaleidoscope();

@@ -248,6 +248,7 @@ namespace Alravia.Stubs
 			string e = expression.Trim();
 			string u = e.ToUpper();
 			AlraviaVariable v;
+			Match m;
 			if (u.StartsWith("M->"))
 			{
 				if (memvars.TryGetValue(e.Substring(3).Trim(), out v))
@@ -273,6 +274,8 @@ namespace Alravia.Stubs
 				case "DTOS(LUPDATE())":
 					return new AlraviaVariable("", System.IO.File.GetLastWriteTime(dbFile).ToString("yyyyMMdd"));
 			}
+			if (wa != null && (m = Regex.Match(e, @"^CNTVALUE\s*\(\s*[^,]+,\s*[""'](.*)[""']\s*\)$", RegexOptions.IgnoreCase)).Success)
+				return new AlraviaVariable("", (double) KeyMatches(wa, Visible(wa), "=", m.Groups[1].Value).Count, 10, 0);
 			if (Regex.IsMatch(u, @"^VERSION\(\s*\d*\s*\)$"))
 				return new AlraviaVariable("", "1.0 Alravia server stand-in");
 			if (Regex.IsMatch(e, @"^[A-Za-z_][A-Za-z0-9_]*$"))
@@ -302,6 +305,8 @@ namespace Alravia.Stubs
 				double d = Convert.ToDouble(value, Invariant);
 				return new AlraviaVariable("", d, 15, d == Math.Floor(d) ? 0 : 4);
 			}
+			if (value is DateTime)
+				return new AlraviaVariable("", ((DateTime) value).Date);
 			string s = Convert.ToString(value, Invariant);
 			if (Regex.IsMatch(s, @"^\d{4}-\d{2}-\d{2}$"))
 				return new AlraviaVariable("", DateTime.ParseExact(s, "yyyy-MM-dd", Invariant));

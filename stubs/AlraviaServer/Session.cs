@@ -627,7 +627,7 @@ namespace Alravia.Stubs
 					SendRecord(wa, wa.Recno);
 					return;
 				case "SQL_FETCH_BOOKMARK":
-					SendRecord(wa, irow);
+					SendRecord(wa, irow == 0 ? wa.Recno : irow);
 					return;
 				default:
 					Fail("Unknown fetch " + cmd);
@@ -653,8 +653,7 @@ namespace Alravia.Stubs
 				int colon = condition.IndexOf(':');
 				string op = condition.Substring(0, colon).Trim();
 				string key = condition.Substring(colon + 1);
-				string order = wa.Order.Length > 0 ? wa.Order : "rowid";
-				matches = Matching(wa, rows, "(" + order + ") " + (op.Length == 0 || op == "==" ? "=" : op) + " @p1", KeyValue(key));
+				matches = KeyMatches(wa, rows, op, key);
 				operation = "FIRST";
 			}
 			else
@@ -676,6 +675,13 @@ namespace Alravia.Stubs
 				return;
 			}
 			SendRecord(wa, found);
+		}
+
+		/// <summary>The visible records whose key in the area's order stands in relation op to key.</summary>
+		private List<long> KeyMatches(WorkArea wa, List<long> rows, string op, string key)
+		{
+			string order = wa.Order.Length > 0 ? wa.Order : "rowid";
+			return Matching(wa, rows, "(" + order + ") " + (op.Length == 0 || op == "==" ? "=" : op) + " @p1", KeyValue(key));
 		}
 
 		private static object KeyValue(string key)

@@ -91,7 +91,8 @@ namespace Alravia.Stubs
 					double n = Convert.ToDouble(v, CultureInfo.InvariantCulture);
 					return n.ToString("F" + Decimals, CultureInfo.InvariantCulture);
 				case 'D':
-					string d = Convert.ToString(v, CultureInfo.InvariantCulture).Replace("-", "");
+					// Mono.Data.Sqlite reads a column declared DATE as a DateTime.
+					string d = v is DateTime ? ((DateTime) v).ToString("yyyyMMdd") : Convert.ToString(v, CultureInfo.InvariantCulture).Replace("-", "");
 					return d.Length >= 8 ? d.Substring(0, 8) : "";
 				case 'L':
 					return Session.IsTrue(v) ? "T" : "F";

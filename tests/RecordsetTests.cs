@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using Alravia.Data;
+using Xunit;
+
+namespace Alravia.Tests
+{
+	[Collection("server")]
+	public class RecordsetTests : IDisposable
+	{
+		private readonly AlraviaDatabase db;
+
+		public RecordsetTests(ServerFixture fx)
+		{
+			db = fx.Connect(Seed.NewDatabase());
+			Seed.Customers(db);
+		}
+
+		public void Dispose()
+		{
+			db.disconnect();
+		}
+
+		[Fact]
+		public void MovesThroughATableAndStopsAtItsEnds()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			Assert.NotNull(rs);
+			Assert.Equal(3, rs.RecordCount);
+			Assert.Equal(6, rs.FieldCount);
+			Assert.Equal(new string[] { "Custno", "Name", "Balance", "Joined", "Active", "Notes" }, rs.getFieldList());
+			Assert.Equal('N', rs.fieldType(2));
+			Assert.Equal(10, rs.fieldWidth(2));
+			Assert.Equal(2, rs.fieldScale(2));
+			Assert.Equal("Date", rs.fieldTypeName(3));
+
+			rs.moveFirst();
+			Assert.Equal("Ann", rs.getString("name").Trim());
+			rs.moveNext();
+			Assert.Equal(2, rs.getInt("custno"));
+			string bookmark = rs.Bookmark;
+			rs.moveLast();
+			Assert.Equal(3, rs.getInt("custno"));
+			rs.moveNext();
+			Assert.True(rs.Eof);
+			rs.movePrevious();
+			Assert.Equal(3, rs.getInt("custno"));
+			rs.move(0, bookmark);
+			Assert.Equal(2, rs.getInt("custno"));
+			rs.move(-1, null);
+			Assert.Equal(1, rs.getInt("custno"));
+			rs.movePrevious();
+			Assert.True(rs.Bof);
+			rs.setAbsolutePosition(3);
+			Assert.Equal(3, rs.AbsolutePosition);
+			Assert.Equal("Cy", rs.getString(1).Trim());
+		}
+
+		[Fact]
+		public void ReadsValuesOfEveryType()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			rs.moveFirst();
+			Assert.Equal(1L, rs.getLong("custno"));
+			Assert.Equal(150.5, rs.getDouble("balance"));
+			Assert.Equal(150.5m, rs.getDecimal("balance"));
+			Assert.Equal(new DateTime(2020, 1, 15), rs.getDate("joined"));
+			Assert.True(rs.getBoolean("active"));
+			Assert.Equal("first", rs.getString("notes"));
+			Assert.Equal("Ann", ((string) rs["name"]).Trim());
+			Assert.Equal(150.5, rs[2]);
+			Object[] values = rs.scatter();
+			Assert.Equal(6, values.Length);
+			Object[][] rows = rs.getRows(5);
+			Assert.Equal(3, rows.Length);
+			Assert.Equal(300.25, rows[2][2]);
+		}
+
+		[Fact]
+		public void EditsAppendsAndDeletesRecords()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			rs.moveFirst();
+			rs.edit();
+			rs.setString("name", "Annie");
+			rs.setDouble("balance", 99.75);
+			rs.setDate("joined", new DateTime(2022, 2, 3));
+			rs.setBoolean("active", false);
+			rs.update();
+			Assert.False(rs.getErr(), rs.getErrMessage());
+
+			rs.addNew();
+			rs.setInt("custno", 4);
+			rs.setString("name", "Dee");
+			rs.setDouble("balance", 5);
+			rs.update();
+			Assert.False(rs.getErr(), rs.getErrMessage());
+
+			rs.moveFirst();
+			rs.moveNext();
+			rs.edit();
+			rs.delete();
+			Assert.False(rs.getErr(), rs.getErrMessage());
+
+			rs.moveFirst();
+			rs.edit();
+			rs.setString("name", "Never");
+			rs.cancelUpdate();
+			rs.close();
+
+			AlraviaRecordset fresh = db.openRecordSet("customer");
+			fresh.moveFirst();
+			Assert.Equal("Annie", fresh.getString("name").Trim());
+			Assert.Equal(99.75, fresh.getDouble("balance"));
+			Assert.Equal(new DateTime(2022, 2, 3), fresh.getDate("joined"));
+			Assert.False(fresh.getBoolean("active"));
+			fresh.moveNext();
+			Assert.Equal(3, fresh.getInt("custno"));
+			fresh.moveNext();
+			Assert.Equal("Dee", fresh.getString("name").Trim());
+			fresh.moveNext();
+			Assert.True(fresh.Eof);
+		}
+
+		[Fact]
+		public void GatherWritesWhatScatterRead()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			rs.moveLast();
+			Object[] last = rs.scatter();
+			rs.moveFirst();
+			rs.edit();
+			last[0] = 1.0;
+			rs.gather(last);
+			rs.update();
+			rs.close();
+			AlraviaRecordset fresh = db.openRecordSet("customer");
+			fresh.moveFirst();
+			Assert.Equal("Cy", fresh.getString("name").Trim());
+			Assert.Equal(300.25, fresh.getDouble("balance"));
+		}
+
+		[Fact]
+		public void ReadOnlyRecordsetRefusesEdit()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer", "dbOpenTable", "dbReadOnly");
+			rs.moveFirst();
+			rs.edit();
+			Assert.True(rs.getErr());
+			Assert.Equal("Cannot perform this operation as Table is read-only", rs.getErrMessage());
+		}
+
+		[Fact]
+		public void FindsSeeksSortsAndFilters()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			rs.findFirst("balance > 100");
+			Assert.True(rs.Found);
+			Assert.Equal(1, rs.getInt("custno"));
+			rs.findNext("balance > 100");
+			Assert.Equal(3, rs.getInt("custno"));
+			rs.findPrevious("balance > 100");
+			Assert.Equal(1, rs.getInt("custno"));
+			rs.findLast("active = .F.");
+			Assert.Equal(2, rs.getInt("custno"));
+			rs.findFirst("name = 'Nobody'");
+			Assert.True(rs.NoMatch);
+
+			rs.setIndex("custname");
+			rs.seek("=", "Cy");
+			Assert.True(rs.Found);
+			Assert.Equal(3, rs.getInt("custno"));
+			Assert.Equal(1, rs.keyCount("Bob"));
+
+			rs.setSort("balance DESC");
+			rs.moveFirst();
+			Assert.Equal(3, rs.getInt("custno"));
+
+			rs.setFilter("balance < 100");
+			rs.moveFirst();
+			Assert.Equal(2, rs.getInt("custno"));
+			rs.moveNext();
+			Assert.True(rs.Eof);
+
+			db.SQLexecute("INSERT INTO customer (custno, name) VALUES (9, 'Zed')");
+			rs.requery();
+			rs.moveLast();
+			Assert.Equal(9, rs.getInt("custno"));
+		}
+
+		[Fact]
+		public void SqlRecordsetsHoldOnlyTheMatchingRows()
+		{
+			AlraviaRecordset dyn = db.openRecordSet("select name, balance from customer where balance > 100");
+			Assert.Equal(2, dyn.RecordCount);
+			Assert.Equal(2, dyn.FieldCount);
+			dyn.moveLast();
+			Assert.Equal("Cy", dyn.getString("name").Trim());
+			AlraviaRecordset snap = db.openRecordSet("select custno from customer where active = .T.", "dbOpenSnapShot", "");
+			snap.moveFirst();
+			Object[][] rows = snap.getRows(10);
+			Assert.Equal(2, rows.Length);
+			Assert.Equal(3.0, rows[1][0]);
+		}
+
+		[Fact]
+		public void TableInformationComesFromTheSchema()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			AlraviaFieldInfoDef info = rs.getTableInformation();
+			Assert.Equal(6, info.nfields);
+			Assert.Equal("name", info.fdef[1].name);
+			Assert.Equal("C", info.fdef[1].datatype);
+			Assert.Equal(20, info.fdef[1].length);
+			Assert.Equal("TRUE", info.dictionary[0].Unique);
+			Assert.Equal("TRUE", info.dictionary[1].MustEnter);
+			Assert.True(info.index[1]);
+			Assert.Equal("0", info.dictionary[2].Default);
+			Assert.Equal(DateTime.Today, rs.DateCreated);
+			Assert.Equal(DateTime.Today, rs.LastModified);
+			Assert.True(rs.Updatable);
+		}
+	}
+}
