@@ -220,5 +220,26 @@ namespace Alravia.Tests
 			Assert.Equal(DateTime.Today, rs.LastModified);
 			Assert.True(rs.Updatable);
 		}
+
+		[Fact]
+		public void BoundComponentsFollowTheRecord()
+		{
+			AlraviaRecordset rs = db.openRecordSet("customer");
+			AlraviaKaleidoscope k = (AlraviaKaleidoscope) db.getKaleidoscope();
+			BoundComponent field = new BoundComponent();
+			BoundComponent table = new BoundComponent();
+			rs.moveFirst();
+			Assert.Equal(0, k.bindField(field, "customer", "name"));
+			Assert.Equal(0, k.bindTable(table, "customer"));
+			BoundComponent variable = new BoundComponent();
+			Assert.Equal(0, k.bindVariable(variable, "customer.custno"));
+			rs.moveNext();
+			Assert.Equal(2.0, ((AlraviaVariable) variable.Updates[variable.Updates.Count - 1]).numericValue);
+			Assert.Equal("Bob", ((AlraviaVariable) field.Updates[field.Updates.Count - 1]).characterValue.Trim());
+			Assert.True(field.Notifications > 0);
+			Assert.True(table.Notifications > 0);
+			Assert.Equal("Bob", k.getBoundVariableString("customer.name").Trim());
+			Assert.Equal(20, k.getBoundVariableNumeric("customer.balance"));
+		}
 	}
 }
