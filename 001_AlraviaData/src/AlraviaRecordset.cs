@@ -2537,9 +2537,10 @@ namespace Alravia.Data
 
 			public override void Close()
 			{
-				base.Close();
+				// The stream is read before base.Close closes it.
 				rs.writeField(handle, ms.GetBuffer(), (int)ms.Length);
 				rs.closeField(handle);
+				base.Close();
 			}
 		}
 
@@ -2550,9 +2551,10 @@ namespace Alravia.Data
 
 		public void  setObject(System.String name, Object obj)
 		{
-			// The serialized object reaches the field only if Serialize closes the writer.
+			// The serialized object reaches the field when the writer is closed.
 			AlraviaBinaryWriter rbw = new AlraviaBinaryWriter(new MemoryStream(), this, name);
 			AlraviaSupportClass.Serialize(rbw, obj);
+			rbw.Close();
 		}
 
 		public class AlraviaBinaryReader : BinaryReader
@@ -2582,6 +2584,8 @@ namespace Alravia.Data
 					b += l;
 				}
 				rs.closeField(handle);
+				// Deserialization reads the stream from its start.
+				ms.Position = 0;
 			}
 
 			public override void Close()

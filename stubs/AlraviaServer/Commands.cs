@@ -290,7 +290,22 @@ namespace Alravia.Stubs
 					return Typed(row == null ? null : (col.Type == 'D' ? col.FromWire(col.ToWire(row[field])) : row[field]), col.Type);
 				}
 			}
-			return Typed(Scalar("SELECT " + Translate(e)), ' ');
+			object result = Scalar("SELECT " + Translate(e));
+			if (IsLogical(e) && IsNumber(result) && (Convert.ToDouble(result) == 0 || Convert.ToDouble(result) == 1))
+				return new AlraviaVariable("", IsTrue(result));
+			return Typed(result, ' ');
+		}
+
+		/// <summary>
+		/// A logical expression: .T. or .F., or a comparison or logical operator outside quotes and
+		/// outside a subquery.
+		/// </summary>
+		private static bool IsLogical(string expression)
+		{
+			string bare = Regex.Replace(expression, @"'(?:[^']|'')*'|""[^""]*""", "''");
+			if (Regex.IsMatch(bare, @"\bSELECT\b", RegexOptions.IgnoreCase))
+				return false;
+			return Regex.IsMatch(bare, @"\.[TF]\.|\.(AND|OR|NOT)\.|[=<>]|\b(AND|OR|NOT|LIKE|IN|BETWEEN|IS)\b", RegexOptions.IgnoreCase);
 		}
 
 		/// <summary>A value as a variable: by the field's type, or by the value itself.</summary>
@@ -300,7 +315,7 @@ namespace Alravia.Stubs
 				return new AlraviaVariable("", "");
 			if (type == 'L')
 				return new AlraviaVariable("", IsTrue(value));
-			if (type == 'N' || value is long || value is double)
+			if (type == 'N' || IsNumber(value))
 			{
 				double d = Convert.ToDouble(value, Invariant);
 				return new AlraviaVariable("", d, 15, d == Math.Floor(d) ? 0 : 4);
@@ -474,8 +489,8 @@ namespace Alravia.Stubs
 			f.Recno = wa.Recno;
 			f.Column = col.Name;
 			f.Write = write;
-			object value = row[wa.Columns.IndexOf(col)];
-			byte[] content = write || value == null || value is DBNull ? new byte[0] : value as byte[] ?? Encoding.GetEncoding(28591).GetBytes(Convert.ToString(value, Invariant));
+			// hex() gives the stored bytes, whether the memo holds text or an object's bytes.
+			byte[] content = write ? new byte[0] : FromHex(Convert.ToString(Scalar("SELECT hex(" + Quote(col.Name) + ") FROM " + Quote(wa.Table) + " WHERE rowid = @p0", wa.Recno)));
 			f.Memo = new MemoryStream();
 			f.Memo.Write(content, 0, content.Length);
 			f.Memo.Position = 0;
@@ -492,7 +507,7 @@ namespace Alravia.Stubs
 			if (f.Memo != null && f.Write)
 			{
 				byte[] data = f.Memo.ToArray();
-				bool text = Array.TrueForAll(data, b => b >= 32 || b == '\n' || b == '\r' || b == '\t');
+				bool text = Array.TrueForAll(data, b => (b >= 32 && b < 127) || b == '\n' || b == '\r' || b == '\t');
 				object value = text ? (object) Encoding.GetEncoding(28591).GetString(data) : data;
 				Sql("UPDATE " + Quote(f.Area.Table) + " SET " + Quote(f.Column) + " = @p0 WHERE rowid = @p1", value, f.Recno);
 			}

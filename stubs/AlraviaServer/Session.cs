@@ -417,6 +417,12 @@ namespace Alravia.Stubs
 			return "\"" + name.Replace("\"", "\"\"") + "\"";
 		}
 
+		public static bool IsNumber(object v)
+		{
+			TypeCode t = Convert.GetTypeCode(v);
+			return t >= TypeCode.SByte && t <= TypeCode.Decimal;
+		}
+
 		public static bool IsTrue(object v)
 		{
 			if (v == null || v is DBNull)

@@ -64,9 +64,9 @@ namespace Alravia.Stubs
 				any = true;
 				if (v is long || v is int)
 					continue;
-				if (v is double)
+				if (Session.IsNumber(v))
 				{
-					string t = ((double) v).ToString("R", CultureInfo.InvariantCulture);
+					string t = Convert.ToDouble(v, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture);
 					int point = t.IndexOf('.');
 					decimals = Math.Max(decimals, point < 0 ? 0 : Math.Min(4, t.Length - point - 1));
 					continue;
@@ -100,7 +100,8 @@ namespace Alravia.Stubs
 					string c = Convert.ToString(v, CultureInfo.InvariantCulture);
 					return c.Length > Length ? c.Substring(0, Length) : c;
 				default:
-					return Convert.ToString(v, CultureInfo.InvariantCulture);
+					// A memo that holds an object's bytes is read through the field routines.
+					return v is byte[] ? "" : Convert.ToString(v, CultureInfo.InvariantCulture);
 			}
 		}
 
