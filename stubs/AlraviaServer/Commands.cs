@@ -137,7 +137,8 @@ namespace Alravia.Stubs
 				}
 				else
 				{
-					sqlcnt = Math.Max(0, Sql(sql));
+					int n = Sql(sql);
+					sqlcnt = Regex.IsMatch(sql, @"^\s*(INSERT|UPDATE|DELETE|REPLACE)\b", RegexOptions.IgnoreCase) ? Math.Max(0, n) : 0;
 				}
 				return true;
 			}

@@ -358,11 +358,13 @@ namespace Alravia.Data.UniversalDataProvider
 
 		public IDbTransaction BeginTransaction()
 		{
+			uas.beginTrans();
 			return new AlraviaTransaction(this);
 		}
 		
 		public IDbTransaction BeginTransaction(System.Data.IsolationLevel level)
 		{
+			uas.beginTrans();
 			return new AlraviaTransaction(level, this);
 		}
 
