@@ -79,13 +79,21 @@ namespace Alravia.Tests
 			db.OnDisconnecting += delegate(object s, AlraviaEventArgs e) { seen.Add("disconnecting"); };
 			db.OnDisconnected += delegate(object s, AlraviaEventArgs e) { seen.Add("disconnected"); };
 			db.OnConnectError += delegate(object s, AlraviaEventArgs e) { seen.Add("connecterror"); };
+			db.OnReceive += delegate(object s, AlraviaEventArgs e) { seen.Add("receive"); };
+			db.OnReposition += delegate(object s, AlraviaEventArgs e) { seen.Add("reposition"); };
+			db.OnStatusChanged += delegate(object s, AlraviaEventArgs e) { seen.Add("status"); };
 			db.connect("127.0.0.1", ServerFixture.User, ServerFixture.Password, Seed.NewDatabase(), true);
+			Seed.Customers(db);
+			db.openRecordSet("customer").moveNext();
 			db.disconnect();
 			Assert.Equal("127.0.0.1", node);
 			Assert.Equal(new string[] { "connecting", "transmit", "idle", "connected" }, seen.GetRange(0, 4).ToArray());
 			Assert.Contains("disconnecting", seen);
 			Assert.Equal("disconnected", seen[seen.Count - 1]);
 			Assert.DoesNotContain("connecterror", seen);
+			Assert.Contains("receive", seen);
+			Assert.Contains("reposition", seen);
+			Assert.Contains("status", seen);
 		}
 
 		[Fact]
