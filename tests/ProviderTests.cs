@@ -41,6 +41,8 @@ namespace Alravia.Tests
 			Assert.Equal(ConnectionState.Open, connection.State);
 			Assert.IsType<AlraviaCommand>(connection.CreateCommand());
 			Assert.Equal(3, connection.EvaluateInt("(SELECT count(*) FROM customer)"));
+			connection.ChangeDatabase(Seed.NewDatabase());
+			Assert.Throws<Exception>(() => connection.EvaluateInt("(SELECT count(*) FROM customer)"));
 			connection.Close();
 			Assert.Equal(ConnectionState.Closed, connection.State);
 		}

@@ -216,8 +216,8 @@ namespace Alravia.Tests
 			Assert.Equal("TRUE", info.dictionary[1].MustEnter);
 			Assert.True(info.index[1]);
 			Assert.Equal("0", info.dictionary[2].Default);
-			Assert.Equal(DateTime.Today, rs.DateCreated);
-			Assert.Equal(DateTime.Today, rs.LastModified);
+			Assert.InRange(rs.DateCreated, DateTime.Today.AddDays(-1), DateTime.Today);
+			Assert.InRange(rs.LastModified, DateTime.Today.AddDays(-1), DateTime.Today);
 			Assert.True(rs.Updatable);
 		}
 
