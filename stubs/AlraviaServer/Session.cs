@@ -349,13 +349,13 @@ namespace Alravia.Stubs
 
 		private int Sql(string sql, params object[] values)
 		{
-			using (SqliteCommand cmd = Command(sql, values))
+			using (SqliteCommand cmd = SqlCommand(sql, values))
 			{
 				return cmd.ExecuteNonQuery();
 			}
 		}
 
-		private SqliteCommand Command(string sql, params object[] values)
+		private SqliteCommand SqlCommand(string sql, params object[] values)
 		{
 			if (db == null)
 				throw new InvalidOperationException("No database is open");
@@ -368,7 +368,7 @@ namespace Alravia.Stubs
 
 		private object Scalar(string sql, params object[] values)
 		{
-			using (SqliteCommand cmd = Command(sql, values))
+			using (SqliteCommand cmd = SqlCommand(sql, values))
 			{
 				return cmd.ExecuteScalar();
 			}
@@ -379,7 +379,7 @@ namespace Alravia.Stubs
 			List<object[]> rows = new List<object[]>();
 			names = new List<string>();
 			declared = new List<string>();
-			using (SqliteCommand cmd = Command(sql, values))
+			using (SqliteCommand cmd = SqlCommand(sql, values))
 			using (SqliteDataReader r = cmd.ExecuteReader())
 			{
 				for (int i = 0; i < r.FieldCount; i++)
