@@ -52,10 +52,11 @@ namespace Alravia.Tests
 		{
 			string log = Path.Combine(fx.DataFolder, "provider.log");
 			Directory.CreateDirectory(Path.Combine(fx.DataFolder, "files"));
-			AlraviaConnection c = new AlraviaConnection(ConnectionString(ServerFixture.Password) + ";path=files;logging=true;logfile=" + log + ";encryption=true");
+			File.WriteAllText(Path.Combine(fx.DataFolder, "files", "setup.prg"), "STORE 5 TO answer\nSET DELETED ON\n");
+			AlraviaConnection c = new AlraviaConnection(ConnectionString(ServerFixture.Password) + ";path=files;config=setup.prg;logging=true;logfile=" + log + ";encryption=true");
 			c.Open();
 			Assert.Equal(ConnectionState.Open, c.State);
-			Assert.True(c.Execute("STORE 5 TO answer"));
+			Assert.Equal(5, c.EvaluateInt("M->answer"));
 			c.Close();
 			Assert.Contains("PKT_TYPE_CONNECT", File.ReadAllText(log));
 		}
