@@ -317,15 +317,9 @@ namespace Alravia.Stubs
 		/// <summary>The clear text of a credential that the client sent DES-encrypted as hex.</summary>
 		private static string Decrypt(string hex)
 		{
-			if (hex.Length == 0 || hex.Length % 16 != 0)
+			if (hex.Length % 16 != 0 || !System.Text.RegularExpressions.Regex.IsMatch(hex, "^[0-9A-Fa-f]+$"))
 				return null;
-			byte[] bytes = new byte[hex.Length / 2];
-			for (int i = 0; i < bytes.Length; i++)
-			{
-				if (!byte.TryParse(hex.Substring(i * 2, 2), NumberStyles.HexNumber, Invariant, out bytes[i]))
-					return null;
-			}
-			byte[] plain = new DesCipher("KEY_HERE").byteypt(bytes);
+			byte[] plain = new DesCipher("KEY_HERE").byteypt(FromHex(hex));
 			return Encoding.ASCII.GetString(plain).TrimEnd('\0');
 		}
 
