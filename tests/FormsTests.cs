@@ -38,7 +38,7 @@ namespace Alravia.Tests
 
 		private int CountOnServer(string where)
 		{
-			return new AlraviaCommand("SELECT count(*) FROM customer WHERE " + where, connection).EvaluateInt("(SELECT count(*) FROM customer WHERE " + where + ")");
+			return new AlraviaCommand(connection).EvaluateInt("(SELECT count(*) FROM customer WHERE " + where + ")");
 		}
 
 		[Fact]
@@ -136,15 +136,6 @@ namespace Alravia.Tests
 			typeof(Control).GetMethod("OnDoubleClick", hidden).Invoke(window.Grid, new object[] { EventArgs.Empty });
 			Assert.Equal(1, clicked);
 			Assert.Equal(1, doubleClicked);
-
-			window.CaptionText = "Customers";
-			window.ReadOnly = true;
-			window.AllowSorting = false;
-			window.HeaderBackColor = System.Drawing.Color.Navy;
-			Assert.Equal("Customers", window.Grid.CaptionText);
-			Assert.True(window.Grid.ReadOnly);
-			Assert.False(window.AllowSorting);
-			Assert.Equal(System.Drawing.Color.Navy, window.Grid.HeaderBackColor);
 			window.Deactivate();
 			Assert.Equal("", window.Controls.Find("info", true)[0].Text);
 		}

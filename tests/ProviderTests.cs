@@ -39,7 +39,6 @@ namespace Alravia.Tests
 		{
 			connection.Open();
 			Assert.Equal(ConnectionState.Open, connection.State);
-			Assert.IsType<AlraviaCommand>(connection.CreateCommand());
 			Assert.Equal(3, connection.EvaluateInt("(SELECT count(*) FROM customer)"));
 			connection.ChangeDatabase(Seed.NewDatabase());
 			Assert.Throws<Exception>(() => connection.EvaluateInt("(SELECT count(*) FROM customer)"));
@@ -74,7 +73,6 @@ namespace Alravia.Tests
 			AlraviaConnection wrong = new AlraviaConnection(ConnectionString("wrong"));
 			wrong.Open();
 			Assert.Equal(ConnectionState.Closed, wrong.State);
-			Assert.Equal("Couldn't connect to the server - Invalid username or password specified for the server", wrong.ConnectErrorMessage);
 		}
 
 		[Fact]

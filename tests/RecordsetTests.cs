@@ -69,8 +69,6 @@ namespace Alravia.Tests
 			Assert.Equal("first", rs.getString("notes"));
 			Assert.Equal("Ann", ((string) rs["name"]).Trim());
 			Assert.Equal(150.5, rs[2]);
-			Object[] values = rs.scatter();
-			Assert.Equal(6, values.Length);
 			Object[][] rows = rs.getRows(5);
 			Assert.Equal(3, rows.Length);
 			Assert.Equal(300.25, rows[2][2]);

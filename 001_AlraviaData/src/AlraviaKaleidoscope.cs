@@ -74,26 +74,109 @@ namespace Alravia.Data
 			return nodename.ToUpper() + "\n" + username.ToUpper() + "\n" + password + "\n" + database.ToUpper();
 		}
 
-		public override void onReposition() { owner.onReposition(null); }
-		public override void onLockwait(bool islocked) { owner.onLockwait(islocked); }
-		public override void onValidate() { owner.onValidate(null); }
-		public override void onDelete() { owner.onDelete(null); }
-		public override void onError() { owner.onError(null); }
-		public override void onStatusChanged() { owner.onStatusChanged(null); }
-		public override void onAddNew() { owner.onAddNew(null); }
-		public override void onConnecting(string nodename) { owner.onConnecting(nodename); }
-		public override void onConnected(string nodename) { owner.onConnected(nodename); }
-		public override void onDeleteError() { owner.onDeleteError(null); }
-		public override void onUpdateError() { owner.onUpdateError(null); }
-		public override void onConnectError() { owner.onConnectError(null); }
-		public override void onValidationError() { owner.onValidationError(null); }
-		public override void onAddNewError() { owner.onAddNewError(null); }
-		public override void onTimer() { owner.onTimer(null); }
-		public override void onDisconnecting(string nodename) { owner.onDisconnecting(nodename); }
-		public override void onDisconnected(string nodename) { owner.onDisconnected(nodename); }
-		public override void onUpdate() { owner.onUpdate(null); }
-		public override void onTransmit() { owner.onTransmit(null); }
-		public override void onReceive() { owner.onReceive(null); }
-		public override void onIdle() { owner.onIdle(null); }
+		public override void onReposition()
+		{
+			owner.onReposition(null);
+		}
+
+		public override void onLockwait(bool islocked)
+		{
+			owner.onLockwait(islocked);
+		}
+
+		public override void onValidate()
+		{
+			owner.onValidate(null);
+		}
+
+		public override void onDelete()
+		{
+			owner.onDelete(null);
+		}
+
+		public override void onError()
+		{
+			owner.onError(null);
+		}
+
+		public override void onStatusChanged()
+		{
+			owner.onStatusChanged(null);
+		}
+
+		public override void onAddNew()
+		{
+			owner.onAddNew(null);
+		}
+
+		public override void onConnecting(string nodename)
+		{
+			owner.onConnecting(nodename);
+		}
+
+		public override void onConnected(string nodename)
+		{
+			owner.onConnected(nodename);
+		}
+
+		public override void onDeleteError()
+		{
+			owner.onDeleteError(null);
+		}
+
+		public override void onUpdateError()
+		{
+			owner.onUpdateError(null);
+		}
+
+		public override void onConnectError()
+		{
+			owner.onConnectError(null);
+		}
+
+		public override void onValidationError()
+		{
+			owner.onValidationError(null);
+		}
+
+		public override void onAddNewError()
+		{
+			owner.onAddNewError(null);
+		}
+
+		public override void onTimer()
+		{
+			owner.onTimer(null);
+		}
+
+		public override void onDisconnecting(string nodename)
+		{
+			owner.onDisconnecting(nodename);
+		}
+
+		public override void onDisconnected(string nodename)
+		{
+			owner.onDisconnected(nodename);
+		}
+
+		public override void onUpdate()
+		{
+			owner.onUpdate(null);
+		}
+
+		public override void onTransmit()
+		{
+			owner.onTransmit(null);
+		}
+
+		public override void onReceive()
+		{
+			owner.onReceive(null);
+		}
+
+		public override void onIdle()
+		{
+			owner.onIdle(null);
+		}
 	}
 }

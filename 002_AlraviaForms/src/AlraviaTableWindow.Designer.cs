@@ -43,22 +43,91 @@ namespace Alravia.Forms
 			this.panel1.Name = "panel1";
 			this.panel1.Visible = false;
 			// 
-			// buttons, left to right
+			// btnOk
 			// 
-			InitializeButton(this.btnOk, "btnOk", "OK", 0, new System.EventHandler(this.btnOk_Click));
-			InitializeButton(this.btnCancel, "btnCancel", "Cancel", 1, new System.EventHandler(this.btnCancel_Click));
-			InitializeButton(this.btnDelete, "btnDelete", "Delete", 2, new System.EventHandler(this.btnDelete_Click));
-			InitializeButton(this.btnRequery, "btnRequery", "Requery", 3, new System.EventHandler(this.btnRequery_Click));
-			InitializeButton(this.btnFirst, "btnFirst", "First", 4, new System.EventHandler(this.btnFirst_Click));
-			InitializeButton(this.btnPgup, "btnPgup", "PgUp", 5, new System.EventHandler(this.btnPgup_Click));
-			InitializeButton(this.btnPgDn, "btnPgDn", "PgDn", 6, new System.EventHandler(this.btnPgDn_Click));
-			InitializeButton(this.btnLast, "btnLast", "Last", 7, new System.EventHandler(this.btnLast_Click));
-			InitializeButton(this.button1, "button1", "Add", 8, new System.EventHandler(this.button1_Click));
+			this.btnOk.Location = new System.Drawing.Point(4, 8);
+			this.btnOk.Name = "btnOk";
+			this.btnOk.Size = new System.Drawing.Size(60, 24);
+			this.btnOk.TabIndex = 0;
+			this.btnOk.Text = "OK";
+			this.btnOk.Click += new System.EventHandler(this.btnOk_Click);
+			// 
+			// btnCancel
+			// 
+			this.btnCancel.Location = new System.Drawing.Point(68, 8);
+			this.btnCancel.Name = "btnCancel";
+			this.btnCancel.Size = new System.Drawing.Size(60, 24);
+			this.btnCancel.TabIndex = 1;
+			this.btnCancel.Text = "Cancel";
+			this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
+			// 
+			// btnDelete
+			// 
+			this.btnDelete.Location = new System.Drawing.Point(132, 8);
+			this.btnDelete.Name = "btnDelete";
+			this.btnDelete.Size = new System.Drawing.Size(60, 24);
+			this.btnDelete.TabIndex = 2;
+			this.btnDelete.Text = "Delete";
+			this.btnDelete.Click += new System.EventHandler(this.btnDelete_Click);
+			// 
+			// btnRequery
+			// 
+			this.btnRequery.Location = new System.Drawing.Point(196, 8);
+			this.btnRequery.Name = "btnRequery";
+			this.btnRequery.Size = new System.Drawing.Size(60, 24);
+			this.btnRequery.TabIndex = 3;
+			this.btnRequery.Text = "Requery";
+			this.btnRequery.Click += new System.EventHandler(this.btnRequery_Click);
+			// 
+			// btnFirst
+			// 
+			this.btnFirst.Location = new System.Drawing.Point(260, 8);
+			this.btnFirst.Name = "btnFirst";
+			this.btnFirst.Size = new System.Drawing.Size(60, 24);
+			this.btnFirst.TabIndex = 4;
+			this.btnFirst.Text = "First";
+			this.btnFirst.Click += new System.EventHandler(this.btnFirst_Click);
+			// 
+			// btnPgup
+			// 
+			this.btnPgup.Location = new System.Drawing.Point(324, 8);
+			this.btnPgup.Name = "btnPgup";
+			this.btnPgup.Size = new System.Drawing.Size(60, 24);
+			this.btnPgup.TabIndex = 5;
+			this.btnPgup.Text = "PgUp";
+			this.btnPgup.Click += new System.EventHandler(this.btnPgup_Click);
+			// 
+			// btnPgDn
+			// 
+			this.btnPgDn.Location = new System.Drawing.Point(388, 8);
+			this.btnPgDn.Name = "btnPgDn";
+			this.btnPgDn.Size = new System.Drawing.Size(60, 24);
+			this.btnPgDn.TabIndex = 6;
+			this.btnPgDn.Text = "PgDn";
+			this.btnPgDn.Click += new System.EventHandler(this.btnPgDn_Click);
+			// 
+			// btnLast
+			// 
+			this.btnLast.Location = new System.Drawing.Point(452, 8);
+			this.btnLast.Name = "btnLast";
+			this.btnLast.Size = new System.Drawing.Size(60, 24);
+			this.btnLast.TabIndex = 7;
+			this.btnLast.Text = "Last";
+			this.btnLast.Click += new System.EventHandler(this.btnLast_Click);
+			// 
+			// button1
+			// 
+			this.button1.Location = new System.Drawing.Point(516, 8);
+			this.button1.Name = "button1";
+			this.button1.Size = new System.Drawing.Size(60, 24);
+			this.button1.TabIndex = 8;
+			this.button1.Text = "Add";
+			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
 			// info
 			// 
 			this.info.AutoSize = true;
-			this.info.Location = new System.Drawing.Point(4 + 9 * 64, 12);
+			this.info.Location = new System.Drawing.Point(580, 12);
 			this.info.Name = "info";
 			this.info.Text = "";
 			// 
@@ -87,14 +156,6 @@ namespace Alravia.Forms
 			this.ResumeLayout(false);
 		}
 
-		private void InitializeButton(System.Windows.Forms.Button button, string name, string text, int index, System.EventHandler click)
-		{
-			button.Location = new System.Drawing.Point(4 + index * 64, 8);
-			button.Name = name;
-			button.Size = new System.Drawing.Size(60, 24);
-			button.Text = text;
-			button.Click += click;
-		}
 		#endregion
 	}
 }
