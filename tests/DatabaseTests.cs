@@ -55,6 +55,10 @@ namespace Alravia.Tests
 			Assert.False(db.getConnected());
 			Assert.True(db.getErr());
 			Assert.Equal("Couldn't connect to the server - Invalid username or password specified for the server", db.getConnectErrorMessage());
+			db.connect("127.0.0.1", ServerFixture.User, ServerFixture.Password, "shop", true);
+			Assert.True(db.getConnected());
+			Assert.Equal("", db.getConnectErrorMessage());
+			db.disconnect();
 		}
 
 		[Fact]
@@ -116,11 +120,15 @@ namespace Alravia.Tests
 		[Fact]
 		public void EncryptedCredentialsConnect()
 		{
+			string log = Path.Combine(fx.DataFolder, "encrypted.log");
 			AlraviaDatabase db = new AlraviaDatabase();
 			db.setEncryption(true);
+			db.setLogging(true, log);
 			db.connect("127.0.0.1", ServerFixture.User, ServerFixture.Password, "shop", true);
+			db.setLogging(false, log);
 			Assert.True(db.getConnected(), db.getConnectErrorMessage());
 			db.disconnect();
+			Assert.DoesNotContain(ServerFixture.User, File.ReadAllText(log));
 		}
 
 		[Fact]

@@ -61,6 +61,12 @@ namespace Alravia.Tests
 			grid.Add(new object[] { 5, "Eve", 7.0, new DateTime(2022, 1, 1), false, "" });
 			grid.Commit();
 			Assert.Equal(1, CountOnServer("name = 'Eve'"));
+			grid.Add(new object[] { 6, "Fay", 8.0, new DateTime(2022, 1, 2), false, "" });
+			grid.Commit();
+			Assert.Equal(1, CountOnServer("name = 'Fay'"));
+			grid.Position = 4;
+			grid.Delete();
+			Assert.Equal(0, CountOnServer("name = 'Fay'"));
 
 			grid.Position = 1;
 			grid[1, 1] = "Bobby";

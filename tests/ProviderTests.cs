@@ -57,7 +57,9 @@ namespace Alravia.Tests
 			Assert.Equal(ConnectionState.Open, c.State);
 			Assert.Equal(5, c.EvaluateInt("M->answer"));
 			c.Close();
-			Assert.Contains("PKT_TYPE_CONNECT", File.ReadAllText(log));
+			string text = File.ReadAllText(log);
+			Assert.Contains("PKT_TYPE_CONNECT", text);
+			Assert.DoesNotContain(ServerFixture.User, text);
 		}
 
 		[Fact]
@@ -99,6 +101,8 @@ namespace Alravia.Tests
 		[Fact]
 		public void NonQueriesScalarsAndParameters()
 		{
+			Assert.Null(new AlraviaCommand("SELECT name FROM customer WHERE custno = 99", connection).ExecuteScalar());
+			Assert.Equal(ConnectionState.Closed, connection.State);
 			connection.Open();
 			AlraviaCommand insert = new AlraviaCommand("INSERT INTO customer (custno, name, balance, joined, active) VALUES (@no, @name, @bal, @joined, @active)", connection);
 			insert.Parameters.Add(new AlraviaParameter("@no", 10));
@@ -121,14 +125,18 @@ namespace Alravia.Tests
 		public void TransactionsCommitOrRollBack()
 		{
 			connection.Open();
+			AlraviaConnection other = new AlraviaConnection(ConnectionString(ServerFixture.Password) + ";pool=true");
+			other.Open();
 			IDbTransaction t = connection.BeginTransaction();
 			new AlraviaCommand("DELETE FROM customer", connection).ExecuteNonQuery();
 			t.Rollback();
-			Assert.Equal(3, connection.EvaluateInt("(SELECT count(*) FROM customer)"));
+			Assert.Equal(3, other.EvaluateInt("(SELECT count(*) FROM customer)"));
 			t = connection.BeginTransaction();
 			new AlraviaCommand("DELETE FROM customer WHERE custno = 1", connection).ExecuteNonQuery();
+			Assert.Equal(3, other.EvaluateInt("(SELECT count(*) FROM customer)"));
 			t.Commit();
-			Assert.Equal(2, connection.EvaluateInt("(SELECT count(*) FROM customer)"));
+			Assert.Equal(2, other.EvaluateInt("(SELECT count(*) FROM customer)"));
+			other.Close();
 		}
 
 		[Fact]

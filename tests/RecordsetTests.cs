@@ -72,6 +72,11 @@ namespace Alravia.Tests
 			Object[][] rows = rs.getRows(5);
 			Assert.Equal(3, rows.Length);
 			Assert.Equal(300.25, rows[2][2]);
+			rs.moveFirst();
+			rs.fillCache(5, null);
+			Object[][] cache = (Object[][]) typeof(AlraviaRecordset).GetField("cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(rs);
+			Assert.Equal(3, cache.Length);
+			Assert.Equal(300.25, cache[2][2]);
 		}
 
 		[Fact]
@@ -174,6 +179,7 @@ namespace Alravia.Tests
 			rs.moveFirst();
 			Assert.Equal(3, rs.getInt("custno"));
 
+			db.openRecordSet("customer");
 			rs.setFilter("balance < 100");
 			rs.moveFirst();
 			Assert.Equal(2, rs.getInt("custno"));
@@ -238,6 +244,10 @@ namespace Alravia.Tests
 			Assert.True(table.Notifications > 0);
 			Assert.Equal("Bob", k.getBoundVariableString("customer.name").Trim());
 			Assert.Equal(20, k.getBoundVariableNumeric("customer.balance"));
+			k.unBind(variable);
+			int seen = variable.Updates.Count;
+			rs.moveNext();
+			Assert.Equal(seen, variable.Updates.Count);
 		}
 	}
 }

@@ -11,12 +11,13 @@ namespace Alravia.Tests
 	public class ServerCommandTests : IDisposable
 	{
 		private readonly ServerFixture fx;
+		private readonly string database = Seed.NewDatabase();
 		private readonly AlraviaDatabase db;
 
 		public ServerCommandTests(ServerFixture fx)
 		{
 			this.fx = fx;
-			db = fx.Connect(Seed.NewDatabase());
+			db = fx.Connect(database);
 			Seed.Customers(db);
 		}
 
@@ -65,6 +66,9 @@ namespace Alravia.Tests
 			Assert.Equal(false, db.getMemoryVariable("total"));
 			Assert.Equal(0, db.setMemoryVariable("total", "abc"));
 			Assert.Equal("abc", db.getMemoryVariable("total"));
+			Assert.False(db.getErr());
+			Assert.Equal("abc", ((AlraviaKaleidoscope) db.getKaleidoscope()).getMemoryVariableString("total"));
+			Assert.False(db.getErr());
 			Assert.Equal(0, db.setMemoryVariable("total", 12.5));
 			Assert.Equal(12.5, db.getMemoryVariable("total"));
 			Assert.Equal(0, db.setMemoryVariable("total", new DateTime(2023, 4, 5)));
@@ -103,13 +107,14 @@ namespace Alravia.Tests
 			int fd = db.createTextFile("notes.txt");
 			Assert.True(fd > 0);
 			db.writeLine(fd, "first line");
-			db.writeTextFile(fd, "second\nthird\n");
+			string longLine = new string('z', 2500) + "\n";
+			db.writeTextFile(fd, "second\n" + longLine);
 			db.closeTextFile(fd);
 			fd = db.openTextFile("notes.txt");
 			Assert.Equal("first line\n", db.readLine(fd));
-			Assert.Equal("second\nthird\n", db.readTextFile(fd));
+			Assert.Equal("second\n" + longLine, db.readTextFile(fd));
 			db.closeTextFile(fd);
-			Assert.Equal("first line\nsecond\nthird\n", db.readTextFile("notes.txt"));
+			Assert.Equal("first line\nsecond\n" + longLine, db.readTextFile("notes.txt"));
 
 			byte[] data = new byte[700];
 			for (int i = 0; i < data.Length; i++)
@@ -171,23 +176,29 @@ namespace Alravia.Tests
 			db.closeField(fd);
 			Assert.Equal(text, read.ToString());
 
-			rs.setObject("notes", new DateTime(2001, 2, 3));
-			Assert.Equal(new DateTime(2001, 2, 3), rs.getObject("notes"));
+			string large = new string('o', 14000);
+			rs.setObject("notes", large);
+			Assert.Equal(large, rs.getObject("notes"));
 		}
 
 		[Fact]
 		public void TransactionsCommitOrRollBack()
 		{
+			AlraviaDatabase other = new AlraviaDatabase();
+			other.connect("127.0.0.1", ServerFixture.User, ServerFixture.Password, database, true);
+			string count = "(SELECT count(*) FROM customer)";
 			AlraviaKaleidoscope k = (AlraviaKaleidoscope) db.getKaleidoscope();
 			k.beginTrans();
 			db.SQLexecute("DELETE FROM customer");
 			k.rollbackTrans();
-			Assert.Equal(3, db.evaluateInt("(SELECT count(*) FROM customer)"));
+			Assert.Equal(3, other.evaluateInt(count));
 			AlraviaRecordset rs = db.openRecordSet("customer");
 			rs.beginTrans();
 			db.SQLexecute("DELETE FROM customer WHERE custno = 2");
+			Assert.Equal(3, other.evaluateInt(count));
 			rs.commitTrans();
-			Assert.Equal(2, db.evaluateInt("(SELECT count(*) FROM customer)"));
+			Assert.Equal(2, other.evaluateInt(count));
+			other.disconnect();
 		}
 	}
 }

@@ -196,6 +196,7 @@ namespace Alravia.Data
 			}
 			onConnected (nodename);
 			setErr (false);
+			connecterrmsg = "";
 			port = rt;
 			transactionInProgress = false;
 			onTransmit ();
@@ -544,7 +545,7 @@ namespace Alravia.Data
 				errMessage = ERR_EXECUTE_FAILED;
 				reportError ();
 			}
-			transactionInProgress = true;
+			transactionInProgress = false;
 			return ;
 		}
 		public void commitTrans ()
@@ -561,6 +562,7 @@ namespace Alravia.Data
 			onTransmit ();
 			int rt = rsi.commitTrans (port, current);
 			onIdle ();
+			transactionInProgress = false;
 			setErr (rt != 0);
 			if (err)
 			{
@@ -583,6 +585,7 @@ namespace Alravia.Data
 			onTransmit ();
 			int rt = rsi.rollbackTrans (port, current);
 			onIdle ();
+			transactionInProgress = false;
 			setErr (rt != 0);
 			if (err)
 			{
@@ -1074,6 +1077,7 @@ namespace Alravia.Data
 				reportError ();
 				return null;
 			}
+			setErr (false);
 			return rv;
 		}
 		public string getMemoryVariableString (string memvarname)
@@ -1096,6 +1100,7 @@ namespace Alravia.Data
 				reportError ();
 				return "";
 			}
+			setErr (false);
 			if (rv.dataType != 'C')
 				convertVariableToCharacter (rv);
 			return rv.characterValue;
@@ -1736,9 +1741,7 @@ namespace Alravia.Data
 				{
 					c = text [i];
 					tbuffer[n ++] = (byte) c;
-					if (n == tbuffer.Length - 1)
-						break;
-					if (c == '\n')
+					if (n == tbuffer.Length - 1 || c == '\n')
 					{
 						i ++;
 						break;
@@ -6415,7 +6418,7 @@ namespace Alravia.Data
 			bool compacted = false;
 			for (i = 0; i < this.dataBoundVariable.Count; i ++)
 			{
-				System.Object target = this.dataBoundVariable[i];
+				System.Object target = this.dataBoundVariableTarget[i];
 				if (target == (object) component)
 				{
 					this.dataBoundVariable[i] = NULL;

@@ -1438,11 +1438,10 @@ namespace Alravia.Data
 				matrix[r][fields] = this.getRecordNumber();
 				matrix[r][fields + 1] = this.getDeleted();
 				this.moveNext();
-				// Eof is checked after the move, so the row just read is kept and r is not
-				// incremented. Stopping at row 2 of 5 gives r = 2 and r < count, which forces the
-				// trim below.
 				if(this.getEof())
 				{
+					// The row just read counts.
+					r++;
 					break;
 				}
 			}
@@ -2166,8 +2165,7 @@ namespace Alravia.Data
 				return;
 			}
 
-			// The filter goes to the engine without first selecting this work area, so it lands on
-			// whichever work area was selected last.
+			kaleidoscope.selectRecordSet(this.recordSet);
 			kaleidoscope.setFilter(filter);
 		}
 
@@ -2537,8 +2535,15 @@ namespace Alravia.Data
 
 			public override void Close()
 			{
-				// The stream is read before base.Close closes it.
-				rs.writeField(handle, ms.GetBuffer(), (int)ms.Length);
+				// The stream is written in blocks of 1024 bytes, as AlraviaBinaryReader reads
+				// them, before base.Close closes it.
+				byte[] buf = new byte[1024];
+				ms.Position = 0;
+				int l;
+				while((l = ms.Read(buf, 0, 1024)) > 0)
+				{
+					rs.writeField(handle, buf, l);
+				}
 				rs.closeField(handle);
 				base.Close();
 			}
@@ -3113,8 +3118,8 @@ namespace Alravia.Data
 				return gatewayType;
 			}
 
-			// An empty node or "?" is replaced by the host from dai. This dereferences dai, which
-			// init sets to null.
+			// An empty node or "?" is replaced by the host from dai, the database that the
+			// constructor or the connection property hands in.
 			if(gatewayNode.ToUpper().Equals("?".ToUpper()) || gatewayNode.Length == 0)
 			{
 				gatewayNode = dai.getHost();

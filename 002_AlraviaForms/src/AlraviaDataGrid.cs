@@ -298,9 +298,11 @@ namespace Alravia.Forms {
              {
                    e.Command = da.InsertCommand;
                    // Inserts are executed here and the adapter is told to skip the row, so it does
-                   // not run the insert a second time.
+                   // not run the insert a second time; the row is then saved, so its changes are
+                   // accepted.
                    e.Command.ExecuteNonQuery();
                    e.Status = UpdateStatus.SkipCurrentRow;
+                   e.Row.AcceptChanges();
   
 
              }

@@ -461,10 +461,10 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
     /// </summary>
     public object ExecuteScalar()
 	{
-		openConnection();
 		System.Data.IDataReader r = this.ExecuteReader(CommandBehavior.SingleRow);
 		if (!r.Read()) 
 		{
+			r.Close();
 			return null;
 		}
 		object ans = r.GetValue(0);

@@ -166,7 +166,7 @@ namespace Alravia.Data.UniversalDataProvider
 				setLogging(m_logging,m_logfile);
 			}
 			
-			((AlraviaKaleidoscope)uas.getKaleidoscope()).setEncryption(m_encryption);
+			uas.setEncryption(m_encryption);
 			
 			m_state = ConnectionState.Connecting;
 			// Directory and database are joined with no separator, e.g. "/data/" + "sales" gives
