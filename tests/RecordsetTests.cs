@@ -89,6 +89,8 @@ namespace Alravia.Tests
 			rs.setDouble("balance", 99.75);
 			rs.setDate("joined", new DateTime(2022, 2, 3));
 			rs.setBoolean("active", false);
+			string memo = new string('m', 9000) + "end";
+			rs.setString("notes", memo);
 			rs.update();
 			Assert.False(rs.getErr(), rs.getErrMessage());
 
@@ -104,6 +106,8 @@ namespace Alravia.Tests
 			rs.edit();
 			rs.delete();
 			Assert.False(rs.getErr(), rs.getErrMessage());
+			rs.moveNext();
+			Assert.Equal(3, rs.getInt("custno"));
 
 			rs.moveFirst();
 			rs.edit();
@@ -117,6 +121,7 @@ namespace Alravia.Tests
 			Assert.Equal(99.75, fresh.getDouble("balance"));
 			Assert.Equal(new DateTime(2022, 2, 3), fresh.getDate("joined"));
 			Assert.False(fresh.getBoolean("active"));
+			Assert.Equal(memo, fresh.getString("notes"));
 			fresh.moveNext();
 			Assert.Equal(3, fresh.getInt("custno"));
 			fresh.moveNext();
@@ -201,6 +206,7 @@ namespace Alravia.Tests
 			dyn.moveLast();
 			Assert.Equal("Cy", dyn.getString("name").Trim());
 			AlraviaRecordset snap = db.openRecordSet("select custno from customer where active = .T.", "dbOpenSnapShot", "");
+			Assert.False(snap.Updatable);
 			snap.moveFirst();
 			Object[][] rows = snap.getRows(10);
 			Assert.Equal(2, rows.Length);

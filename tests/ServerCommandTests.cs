@@ -114,23 +114,22 @@ namespace Alravia.Tests
 			Assert.Equal("first line\n", db.readLine(fd));
 			Assert.Equal("second\n" + longLine, db.readTextFile(fd));
 			db.closeTextFile(fd);
+			Assert.Equal(-1, db.openTextFile("missing.txt"));
+			Assert.True(db.getErr());
 			Assert.Equal("first line\nsecond\n" + longLine, db.readTextFile("notes.txt"));
 
-			byte[] data = new byte[700];
+			byte[] data = new byte[3000];
 			for (int i = 0; i < data.Length; i++)
 				data[i] = (byte) (i * 7);
 			fd = db.createBinaryFile("data.bin");
 			Assert.Equal(0, db.writeBinaryFile(fd, data, data.Length));
 			db.closeBinaryFile(fd);
 			fd = db.openBinaryFile("data.bin");
-			Assert.Equal(0, db.lseekBinaryFile(fd, 600));
+			Assert.Equal(0, db.lseekBinaryFile(fd, 2900));
 			byte[] back = new byte[200];
 			Assert.Equal(100, db.readBinaryFile(fd, back, 200));
-			Assert.Equal(data[650], back[50]);
+			Assert.Equal(data[2950], back[50]);
 			db.closeBinaryFile(fd);
-
-			Assert.Equal(-1, db.openTextFile("missing.txt"));
-			Assert.True(db.getErr());
 		}
 
 		[Fact]

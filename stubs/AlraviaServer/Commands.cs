@@ -260,7 +260,6 @@ namespace Alravia.Stubs
 			switch (u)
 			{
 				case "SQLCNT":
-				case "SQLCNT()":
 					return new AlraviaVariable("", (double) sqlcnt, 10, 0);
 				case "RLOCK()":
 					return new AlraviaVariable("", LockCurrent());

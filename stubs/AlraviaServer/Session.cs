@@ -71,8 +71,8 @@ namespace Alravia.Stubs
 					}
 					catch (Exception e)
 					{
-						if (e is IOException)
-							throw;
+						// A failed file or folder is answered NOK; a failed connection fails this
+						// answer too, and that ends the session.
 						Fail(e.Message);
 					}
 				}
@@ -104,7 +104,12 @@ namespace Alravia.Stubs
 			int argc = rsi.getpkt_argc(pkt);
 			args = new string[argc];
 			for (int i = 0; i < argc; i++)
-				args[i] = rsi.getpkt_argument(pkt, i) ?? "";
+			{
+				// Each argument is read at the length that the packet gives for it.
+				int arglen = Math.Max(0, rsi.getpkt_arglen(pkt, i));
+				byte[] buffer = new byte[arglen + 1];
+				args[i] = rsi.getpkt_arg(pkt, i, buffer) < 0 ? "" : Encoding.GetEncoding(28591).GetString(buffer, 0, arglen);
+			}
 			return true;
 		}
 
@@ -254,8 +259,8 @@ namespace Alravia.Stubs
 					Ok(System.IO.File.GetCreationTime(dbFile).ToString("yyyyMMdd"));
 					return;
 				case "GETSECURITY":
-					Area(IntArg(1));
-					Ok("30");
+					// A query result is read-only (1); a table may be appended, deleted and updated (30).
+					Ok(Area(IntArg(1)).IsQuery ? "1" : "30");
 					return;
 				case "TABLECONSTRAINTS":
 					Area(IntArg(1));
@@ -566,6 +571,12 @@ namespace Alravia.Stubs
 		/// <summary>The record numbers that moves reach, in the area's order.</summary>
 		private List<long> Visible(WorkArea wa)
 		{
+			return Visible(wa, 0);
+		}
+
+		/// <summary>The same, with the record keep among them though it is deleted.</summary>
+		private List<long> Visible(WorkArea wa, long keep)
+		{
 			List<long> result = new List<long>();
 			if (wa.IsQuery)
 			{
@@ -575,12 +586,12 @@ namespace Alravia.Stubs
 			}
 			StringBuilder sql = new StringBuilder("SELECT rowid FROM " + Quote(wa.Table) + " WHERE 1");
 			if (setDeleted)
-				sql.Append(" AND rowid NOT IN (SELECT recno FROM alravia_deleted WHERE tablename = @p0)");
+				sql.Append(" AND (rowid = @p1 OR rowid NOT IN (SELECT recno FROM alravia_deleted WHERE tablename = @p0))");
 			if (wa.Filter.Length > 0)
 				sql.Append(" AND (" + wa.Filter + ")");
 			sql.Append(" ORDER BY " + (wa.Order.Length > 0 ? wa.Order + ", " : "") + "rowid");
 			List<string> names, declared;
-			foreach (object[] row in Query(sql.ToString(), out names, out declared, wa.Table.ToUpper()))
+			foreach (object[] row in Query(sql.ToString(), out names, out declared, wa.Table.ToUpper(), keep))
 				result.Add(Convert.ToInt64(row[0]));
 			return result;
 		}
@@ -603,7 +614,9 @@ namespace Alravia.Stubs
 
 		private void Fetch(WorkArea wa, string cmd, int irow)
 		{
-			List<long> rows = Visible(wa);
+			// Moves from a record just deleted go on from where it stood.
+			bool fromCurrent = cmd.ToUpper() != "SQL_FETCH_FIRST" && cmd.ToUpper() != "SQL_FETCH_LAST";
+			List<long> rows = Visible(wa, fromCurrent ? wa.Recno : 0);
 			int pos = rows.IndexOf(wa.Recno);
 			int target;
 			switch (cmd.ToUpper())
