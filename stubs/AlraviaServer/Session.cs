@@ -614,12 +614,13 @@ namespace Alravia.Stubs
 
 		private void Fetch(WorkArea wa, string cmd, int irow)
 		{
+			cmd = cmd.ToUpper();
 			// Moves from a record just deleted go on from where it stood.
-			bool fromCurrent = cmd.ToUpper() != "SQL_FETCH_FIRST" && cmd.ToUpper() != "SQL_FETCH_LAST";
+			bool fromCurrent = cmd != "SQL_FETCH_FIRST" && cmd != "SQL_FETCH_LAST";
 			List<long> rows = Visible(wa, fromCurrent ? wa.Recno : 0);
 			int pos = rows.IndexOf(wa.Recno);
 			int target;
-			switch (cmd.ToUpper())
+			switch (cmd)
 			{
 				case "SQL_FETCH_FIRST":
 					target = 0;
