@@ -8,12 +8,14 @@ namespace Alravia.Tests
 {
 	/// <summary>
 	/// A data-bound component as a caller hands it in: it records the values it is given
-	/// through update(Object) and counts onDataNotify; every other member does nothing.
+	/// through update(Object), gives Typed through update() and counts onDataNotify; every
+	/// other member does nothing.
 	/// </summary>
 	public class BoundComponent : RealProxy, AlraviaDataBoundInterface
 	{
 		public readonly List<object> Updates = new List<object>();
 		public int Notifications;
+		public object Typed;
 		private bool notify = true;
 
 		public BoundComponent() : base(typeof(AlraviaComponentObjectInterface))
@@ -44,6 +46,8 @@ namespace Alravia.Tests
 				Notifications++;
 			Type type = ((System.Reflection.MethodInfo) call.MethodBase).ReturnType;
 			object result = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+			if (call.MethodName == "update" && call.ArgCount == 0)
+				result = Typed;
 			return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
 		}
 	}

@@ -28,6 +28,14 @@ namespace Alravia.Tests
 			Assert.Equal(ServerFixture.User, db.getUserName());
 			db.Close();
 			Assert.False(db.getConnected());
+
+			AlraviaDatabase local = new AlraviaDatabase();
+			local.setNodeName("localhost");
+			Assert.True(local.isLocalHost());
+			AlraviaKaleidoscope k = (AlraviaKaleidoscope) local.getKaleidoscope();
+			k.connect("?", ServerFixture.User, ServerFixture.Password, "shop");
+			Assert.False(k.getErr(), k.getErrMessage());
+			k.disconnect();
 		}
 
 		[Fact]

@@ -29,5 +29,16 @@ namespace Alravia.Tests
 			Assert.Equal(run, rsi.getpkt_argument(upkt, 1));
 			Assert.Equal("", rsi.getpkt_argument(upkt, 2));
 		}
+
+		[Fact]
+		public void ValuesKeepTheirFormInTextAndBack()
+		{
+			Assert.Equal(3, AlraviaMinLibrary2.numericToBytes(3, 0, -123).Length);
+			Assert.Equal(3, AlraviaVariable.numericToBytes(3, 0, -123).Length);
+			Assert.Equal(new System.TimeSpan(10, 20, 30), AlraviaVariable.stringToDate("10:20:30").TimeOfDay);
+			Assert.Equal("10", AlraviaVariable.month("10"));
+			Assert.Equal("05", AlraviaVariable.month("5"));
+			Assert.Equal("\"say \"\"hi\"\"\"", new AlraviaVariable("say \"hi\"").toVBSParameter());
+		}
 	}
 }

@@ -104,13 +104,22 @@ namespace Alravia.Tests
 			Assert.Null(new AlraviaCommand("SELECT name FROM customer WHERE custno = 99", connection).ExecuteScalar());
 			Assert.Equal(ConnectionState.Closed, connection.State);
 			connection.Open();
-			AlraviaCommand insert = new AlraviaCommand("INSERT INTO customer (custno, name, balance, joined, active) VALUES (@no, @name, @bal, @joined, @active)", connection);
-			insert.Parameters.Add(new AlraviaParameter("@no", 10));
+			AlraviaCommand insert = new AlraviaCommand("INSERT INTO customer (custno, name, balance, joined, active) VALUES (@cust_no, @name, @bal1, @joined, @active)", connection);
+			insert.Parameters.Add(new AlraviaParameter("@cust_no", 10));
 			insert.Parameters.Add(new AlraviaParameter("@name", "O'Neil"));
-			insert.Parameters.Add(new AlraviaParameter("@bal", 12.5));
-			insert.Parameters.Add(new AlraviaParameter("@joined", new DateTime(2024, 7, 8)));
+			insert.Parameters.Add(new AlraviaParameter("@bal1", DbType.Double));
+			insert.Parameters.Add(new AlraviaParameter("@joined", new DateTime(2024, 7, 8, 9, 30, 0)));
 			insert.Parameters.Add(new AlraviaParameter("@active", true));
-			Assert.Equal(1, insert.ExecuteNonQuery());
+			System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal(1, insert.ExecuteNonQuery());
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+			}
 			Assert.Equal(2, new AlraviaCommand("UPDATE customer SET balance = 0 WHERE balance > 100", connection).ExecuteNonQuery());
 			Assert.Equal(1, new AlraviaCommand("DELETE FROM customer WHERE custno = 2", connection).ExecuteNonQuery());
 			Assert.Equal(0, new AlraviaCommand("CREATE TABLE extra (id INTEGER)", connection).ExecuteNonQuery());
@@ -119,6 +128,12 @@ namespace Alravia.Tests
 			Assert.Equal(3.0, new AlraviaCommand("SELECT count(*) FROM customer", connection).ExecuteScalar());
 			Exception e = Assert.Throws<InvalidOperationException>(() => new AlraviaCommand("UPDATE nosuch SET x = 1", connection).ExecuteNonQuery());
 			Assert.Contains("Update Failed", e.Message);
+
+			AlraviaDataAdapter adapter = new AlraviaDataAdapter("SELECT * FROM customer", connection);
+			adapter.UpdateCommand = new AlraviaCommand("UPDATE customer SET balance = 1", connection);
+			AlraviaCommand placeholder = new AlraviaCommand("INSERT INTO XXX VALUES ('')", connection);
+			placeholder.DataAdapter = adapter;
+			Assert.Throws<InvalidOperationException>(() => placeholder.ExecuteNonQuery());
 		}
 
 		[Fact]
@@ -142,7 +157,7 @@ namespace Alravia.Tests
 		[Fact]
 		public void AdapterAndBuilderWriteChangesBack()
 		{
-			AlraviaDataAdapter adapter = new AlraviaDataAdapter("SELECT * FROM customer", connection);
+			AlraviaDataAdapter adapter = new AlraviaDataAdapter("SELECT * FROM customer ORDER BY custno", connection);
 			AlraviaCommandBuilder builder = new AlraviaCommandBuilder(adapter);
 			List<StatementType> updating = new List<StatementType>();
 			int updated = 0;
@@ -161,11 +176,11 @@ namespace Alravia.Tests
 			table.Rows[0]["name"] = "Anna";
 			builder.SetPosition(table.Rows[1], StatementType.Delete);
 			table.Rows[1].Delete();
-			table.Rows.Add(new object[] { 8, "Hal", 1.5, new DateTime(2025, 1, 2), true, "new" });
+			table.Rows.Add(new object[] { 8, "Hal", 1.5, new DateTime(2025, 1, 2), true, DBNull.Value });
 			Assert.Equal(3, adapter.Update(ds));
 			Assert.Equal(new StatementType[] { StatementType.Update, StatementType.Delete, StatementType.Insert }, updating.ToArray());
 			Assert.Equal(3, updated);
-			Assert.Contains("custno=1", adapter.UpdateCommand.CommandText);
+			Assert.StartsWith("UPDATE customer SET name='Anna' WHERE (custno=1)", adapter.UpdateCommand.CommandText);
 
 			DataTable fresh = new DataTable();
 			adapter.Fill(fresh);

@@ -94,10 +94,17 @@ namespace Alravia.Tests
 			rs.update();
 			Assert.False(rs.getErr(), rs.getErrMessage());
 
+			rs.moveLast();
+			rs.edit();
+			rs.setString("joined", "12/25/2023");
+			rs.setDouble("balance", 0.57);
+			rs.update();
+
 			rs.addNew();
 			rs.setInt("custno", 4);
 			rs.setString("name", "Dee");
 			rs.setDouble("balance", 5);
+			((AlraviaKaleidoscope) db.getKaleidoscope()).setColumnValue(4, new AlraviaVariable(new DateTime(2024, 5, 6)));
 			rs.update();
 			Assert.False(rs.getErr(), rs.getErrMessage());
 
@@ -124,8 +131,11 @@ namespace Alravia.Tests
 			Assert.Equal(memo, fresh.getString("notes"));
 			fresh.moveNext();
 			Assert.Equal(3, fresh.getInt("custno"));
+			Assert.Equal(new DateTime(2023, 12, 25), fresh.getDate("joined"));
+			Assert.Equal(0.57, fresh.getDouble("balance"));
 			fresh.moveNext();
 			Assert.Equal("Dee", fresh.getString("name").Trim());
+			Assert.Equal(new DateTime(2024, 5, 6), fresh.getDate("joined"));
 			fresh.moveNext();
 			Assert.True(fresh.Eof);
 		}
@@ -146,6 +156,13 @@ namespace Alravia.Tests
 			fresh.moveFirst();
 			Assert.Equal("Cy", fresh.getString("name").Trim());
 			Assert.Equal(300.25, fresh.getDouble("balance"));
+		}
+
+		[Fact]
+		public void RecordsetWithNoDatabaseGivesDefaults()
+		{
+			AlraviaRecordset none = new AlraviaRecordset();
+			Assert.Equal(-1, none.FieldCount);
 		}
 
 		[Fact]
@@ -254,6 +271,8 @@ namespace Alravia.Tests
 			int seen = variable.Updates.Count;
 			rs.moveNext();
 			Assert.Equal(seen, variable.Updates.Count);
+			field.Typed = "";
+			Assert.NotNull(k.query(false));
 		}
 	}
 }

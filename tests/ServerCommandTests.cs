@@ -118,17 +118,17 @@ namespace Alravia.Tests
 			Assert.True(db.getErr());
 			Assert.Equal("first line\nsecond\n" + longLine, db.readTextFile("notes.txt"));
 
-			byte[] data = new byte[3000];
+			byte[] data = new byte[10000];
 			for (int i = 0; i < data.Length; i++)
 				data[i] = (byte) (i * 7);
 			fd = db.createBinaryFile("data.bin");
 			Assert.Equal(0, db.writeBinaryFile(fd, data, data.Length));
 			db.closeBinaryFile(fd);
 			fd = db.openBinaryFile("data.bin");
-			Assert.Equal(0, db.lseekBinaryFile(fd, 2900));
+			Assert.Equal(0, db.lseekBinaryFile(fd, 9900));
 			byte[] back = new byte[200];
 			Assert.Equal(100, db.readBinaryFile(fd, back, 200));
-			Assert.Equal(data[2950], back[50]);
+			Assert.Equal(data[9950], back[50]);
 			db.closeBinaryFile(fd);
 		}
 
@@ -178,6 +178,12 @@ namespace Alravia.Tests
 			string large = new string('o', 14000);
 			rs.setObject("notes", large);
 			Assert.Equal(large, rs.getObject("notes"));
+
+			byte[] blob = new byte[3000];
+			for (int i = 0; i < blob.Length; i++)
+				blob[i] = (byte) (i / 7);
+			Assert.Equal(blob.Length, ((AlraviaKaleidoscope) db.getKaleidoscope()).setObject("notes", blob));
+			Assert.Equal(blob, rs.getBytes("notes"));
 		}
 
 		[Fact]

@@ -234,8 +234,8 @@ namespace Alravia.Data
 			string hostName;
 			try
 			{
-				System.Net.IPHostEntry ipHostInfo = new System.Net.IPHostEntry ();
-				hostName = ipHostInfo.HostName;
+				System.Net.IPHostEntry ipHostInfo = System.Net.Dns.GetHostEntry ("localhost");
+				hostName = ipHostInfo.HostName + "/" + ipHostInfo.AddressList[0];
 			}
 			catch (System.Exception e)
 			{
@@ -2966,6 +2966,8 @@ namespace Alravia.Data
 		}
 		private string getQueryOperator (string s)
 		{
+			// A terminator past the end lets an empty or one-character value be read.
+			s = s + "\0";
 			switch (s [0])
 			{
 				case '=': 
@@ -4898,6 +4900,7 @@ namespace Alravia.Data
 						}
 						else
 							return null;
+						lastpos ++;
 						if (AlraviaMinLibrary.strlen (dartbuf, lastpos) < 4)
 						{
 							AlraviaMinLibrary.memcpy (buffer, 0, "19", 0, 2);
@@ -5772,7 +5775,7 @@ namespace Alravia.Data
 					buflen = buf.Length - pos;
 				AlraviaMinLibrary.memcpy (sbuf, 0, buf, pos, buflen);
 				int ret = this.writeField (fd, sbuf, buflen);
-				if (ret <= 0)
+				if (ret < 0)
 					return - 1;
 				pos += buflen;
 			}
@@ -5789,7 +5792,10 @@ namespace Alravia.Data
 			int totlen = 0;
 			int buflen = this.readField (fd, sbuf, MAX_BOUND_VARIABLES);
 			if (buflen <= 0)
+			{
+				this.closeField (fd);
 				return null;
+			}
 			if (buflen < MAX_BOUND_VARIABLES)
 			{
 				buf = new byte[buflen];
@@ -5797,7 +5803,7 @@ namespace Alravia.Data
 				this.closeField (fd);
 				return buf;
 			}
-			vtbuffer.Add (sbuf);
+			vtbuffer.Add (sbuf.Clone ());
 			totlen += sbuf.Length;
 			while (buflen == MAX_BOUND_VARIABLES)
 			{
@@ -5807,7 +5813,7 @@ namespace Alravia.Data
 				buf = new byte[buflen];
 				AlraviaMinLibrary.memcpy (buf, sbuf, buflen);
 				vtbuffer.Add (buf);
-				totlen += sbuf.Length;
+				totlen += buflen;
 			}
 			sbuf = new byte[totlen];
 			pos = 0;
@@ -5992,7 +5998,7 @@ namespace Alravia.Data
 						tmonth = newValue.dateValue.Month;
 						tday = newValue.dateValue.Day;
 					}
-					buffer = AlraviaMinLibrary2.dateSerial (tyear + 1900, tmonth + 1, tday);
+					buffer = AlraviaMinLibrary2.dateSerial (tyear, tmonth, tday);
 				}
 				else if (newValue.dataType == 'N')
 				{
@@ -6541,8 +6547,8 @@ namespace Alravia.Data
 						if (!filename.StartsWith("$"))
 							defaultVar = (AlraviaVariable) this.evaluate ("default()");
 						AlraviaVariable retval;
-						retval = (AlraviaVariable) this.evaluate ("objectWrite('" + filename + "', " + field + ", .t.))");
-						select (savedworkarea);
+						retval = (AlraviaVariable) this.evaluate ("objectWrite('" + filename + "', " + field + ", .t.)");
+						select (savedworkarea + 1);
 						if (retval == null)
 							return null;
 						if (retval.dataType == 'C')

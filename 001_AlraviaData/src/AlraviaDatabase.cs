@@ -496,7 +496,7 @@ namespace Alravia.Data
             return var.logicalValue;
         }
 
-        /// <summary>Returns the text of the host entry for the nodename.</summary>
+        /// <summary>Returns the host name of the host entry for the nodename.</summary>
         public virtual String getInetAddress()
         {
             IPHostEntry hostInfo = null;
@@ -510,7 +510,7 @@ namespace Alravia.Data
             {
                 return "";
             }
-            address = hostInfo.ToString();
+            address = hostInfo.HostName;
             return address;
         }
 

@@ -64,13 +64,13 @@ namespace Alravia.Data
 					}
 
 					// Leading zeros become blanks, and the minus sign goes into the blank just
-					// before the first nonzero digit.
+					// before the first nonzero digit, where the field has one.
 					if (temp[k] == '0')
 						temp[k] = 32;
 					else if (temp[k] != '0')
 					{
 						modeStart = false;
-						if (isNeg == true)
+						if (isNeg == true && k > 0)
 							temp[k - 1] = (byte) 45;
 					}
 					k++;				
@@ -85,12 +85,13 @@ namespace Alravia.Data
 			}
 			else
 			{
-				// Scales the value so that its fraction becomes whole digits, then places the
+				// Scales and rounds the value so that its fraction becomes whole digits, then places the
 				// point scale positions from the right.
 				for (i = 0; i < scale; i++)
 				{
 					val *= 10;
 				}
+				val = Math.Round(val, MidpointRounding.AwayFromZero);
 
 				for (i = 0; i < 25; i++)
 				{
@@ -119,13 +120,13 @@ namespace Alravia.Data
 					}
 
 					// Reaching the point while still blanking means there is no integer part, so a
-					// "0" goes before it and any sign one place further left.
+					// "0" goes before it and any sign one place further left, where the field has room.
 					if (temp[k] == '.')
 					{
 						if (temp[k - 1] == ' ')
 							temp[k - 1] = (byte) '0';
 
-						if (isNeg == true)
+						if (isNeg == true && k > 1)
 							temp[k - 2] = (byte) 45;
 
 						modeStart = false;
@@ -138,7 +139,7 @@ namespace Alravia.Data
 					else if (temp[k] != '0')
 					{						
 						modeStart = false;
-						if (isNeg == true)
+						if (isNeg == true && k > 0)
 							temp[k - 1] = (byte) '-';
 					}
 					k++;				
@@ -229,8 +230,8 @@ namespace Alravia.Data
 			for (int i = 0; i < 2; i++)
 				buf[6+i] = (byte) sDay[i];
 
-			// Offset 8 is never written, so the returned text stops at the first zero byte in buf.
-			buf[9] = 0;
+			// Offset 8 ends the text.
+			buf[8] = 0;
 			return AlraviaSupportClass.ConvertToString(buf, 0, AlraviaMinLibrary.strlen(buf));
 		}
 

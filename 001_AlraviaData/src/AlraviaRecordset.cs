@@ -1601,8 +1601,8 @@ namespace Alravia.Data
 		{
 			if(this.kaleidoscope==null || recordSet<0)
 			{
-				// When closed, Found and NoMatch both return true.
-				return true;
+				// When closed, Found is false, as NoMatch is true.
+				return false;
 			}
 			
 			kaleidoscope.selectRecordSet(this.recordSet);
@@ -3349,7 +3349,7 @@ namespace Alravia.Data
 				// prefix is a bare table name wrapped into a query, and a table open becomes a
 				// dynaset. A name with a space is bracketed: "my table" gives "select * from [my
 				// table]".
-				if(this.gatewayType.Length > 5 && (this.gatewayType.StartsWith("odbc:") || this.gatewayType.StartsWith("jdbc:") || this.gatewayType.ToLower().StartsWith("netdataobject:") || gateway.StartsWith("oracle:") || gateway.StartsWith("ingres:") || gateway.StartsWith("sybase:") || gateway.StartsWith("db2:") || gateway.StartsWith("informix:")))
+				if(this.gatewayType.Length > 5 && (this.gatewayType.StartsWith("odbc:") || this.gatewayType.StartsWith("jdbc:") || this.gatewayType.ToLower().StartsWith("netdataobject:") || this.gatewayType.StartsWith("oracle:") || this.gatewayType.StartsWith("ingres:") || this.gatewayType.StartsWith("sybase:") || this.gatewayType.StartsWith("db2:") || this.gatewayType.StartsWith("informix:")))
 				{
 					if(this.dataSourceType.ToUpper().Equals("dbOpenTable".ToUpper()))
 					{
@@ -3463,9 +3463,8 @@ namespace Alravia.Data
 		/// </summary>
 		private AlraviaKaleidoscope getKaleidoscope()
 		{
-			// The engine is fetched lazily from dai. This throws while dai is null, which is its
-			// state after init until a database is handed in.
-			if(kaleidoscope == null)
+			// The engine is fetched lazily from dai, and stays null until a database is handed in.
+			if(kaleidoscope == null && dai != null)
 			{
 				kaleidoscope = (AlraviaKaleidoscope) dai.getKaleidoscope();
 			}

@@ -484,6 +484,10 @@ namespace Alravia.Data
 		/// </summary>
 		public void setClientLogging(bool newLogging, StreamWriter ps)
 		{
+			if (logfp != ps)
+			{
+				logclose();
+			}
 			logging = newLogging;
 			logfp = ps;
 		}
@@ -800,7 +804,7 @@ namespace Alravia.Data
 			while (true)
 			{
 				status = getpkt(port, pkt);
-				if (status == PKT_TYPE_EOF)
+				if (status != PKT_TYPE_DATA)
 				{
 					break;
 				}
@@ -1319,7 +1323,7 @@ namespace Alravia.Data
 		public int readBinaryFile(int port, int handle, byte[] binbuffer, int len)
 		{
 			int status;
-			byte[] buffer = new byte[1025];
+			byte[] buffer = new byte[len * 2 + 1];
 			byte[] wrkbuf = new byte[3];
 
 			pkt_argv[0] = "READBINARYFILE";
@@ -1389,6 +1393,18 @@ namespace Alravia.Data
 			int status;
 			int i;
 			byte[] buf;
+			// A packet holds the hex of a quarter of its size at most, so a longer buffer goes
+			// in parts.
+			if (len > MAX_RSI_PKTSIZE / 4)
+			{
+				byte[] rest = new byte[len - MAX_RSI_PKTSIZE / 4];
+				Array.Copy(binbuffer, MAX_RSI_PKTSIZE / 4, rest, 0, rest.Length);
+				if (writeBinaryFile(port, handle, binbuffer, MAX_RSI_PKTSIZE / 4) < 0)
+				{
+					return -1;
+				}
+				return writeBinaryFile(port, handle, rest, rest.Length);
+			}
 			byte[] hexbuf = new byte[len * 2];
 			int byte_val;
 			int hexbuf_pos = 0;
@@ -1482,7 +1498,7 @@ namespace Alravia.Data
 		public int readField(int port, int handle, byte[] binbuffer, int len)
 		{
 			int status;
-			byte[] buffer = new byte[1024];
+			byte[] buffer = new byte[len * 2 + 1];
 			byte[] wrkbuf = new byte[3];
 
 			pkt_argv[0] = "READBINARYFIELD";
@@ -1557,6 +1573,18 @@ namespace Alravia.Data
 			int status;
 			int i;
 			byte[] buf;
+			// A packet holds the hex of a quarter of its size at most, so a longer buffer goes
+			// in parts.
+			if (len > MAX_RSI_PKTSIZE / 4)
+			{
+				byte[] rest = new byte[len - MAX_RSI_PKTSIZE / 4];
+				Array.Copy(binbuffer, MAX_RSI_PKTSIZE / 4, rest, 0, rest.Length);
+				if (writeField(port, handle, binbuffer, MAX_RSI_PKTSIZE / 4) < 0)
+				{
+					return -1;
+				}
+				return writeField(port, handle, rest, rest.Length);
+			}
 			byte[] hexbuf = new byte[len * 2];
 			int byte_val;
 			int hexbuf_pos = 0;
@@ -1697,7 +1725,7 @@ namespace Alravia.Data
 			{
 				pkt_argv[i] = null;
 			}
-			if (status < 0)
+			if (status != PKT_TYPE_OK)
 			{
 				return null;
 			}
@@ -2365,11 +2393,6 @@ namespace Alravia.Data
 				setup_pkt(pkt, PKT_TYPE_EOF, 0, 0, pkt_argv);
 				status = sendpkt(port, pkt, TRUE_Renamed);
 			}
-			buffer = new byte[81];
-			getpkt_arg(pkt, 0, buffer);
-			recno = AlraviaMinLibrary.atoi(buffer);
-			getpkt_arg(pkt, 1, buffer);
-			reccount = AlraviaMinLibrary.atoi(buffer);
 			for (i = 3; i < argc; i++)
 			{
 				pkt_argv[i] = null;
@@ -2378,6 +2401,11 @@ namespace Alravia.Data
 			{
                 return (-1);
 			}
+			buffer = new byte[81];
+			getpkt_arg(pkt, 0, buffer);
+			recno = AlraviaMinLibrary.atoi(buffer);
+			getpkt_arg(pkt, 1, buffer);
+			reccount = AlraviaMinLibrary.atoi(buffer);
 			return 0;
 		}
 
@@ -2886,7 +2914,7 @@ namespace Alravia.Data
 			AlraviaMinLibrary.memcpy(rstring, 0, upkt, PKT_ARGC, 4);
 			rstring[4] = 0;
 			int numargs = AlraviaMinLibrary.htoi(rstring);
-			if (arg > numargs || arg < 0)
+			if (arg >= numargs || arg < 0)
 			{
 				return -1;
 			}
@@ -2929,7 +2957,7 @@ namespace Alravia.Data
 			AlraviaMinLibrary.memcpy(rstring, 0, upkt, PKT_ARGC, 4);
 			rstring[4] = 0;
 			int numargs = AlraviaMinLibrary.htoi(rstring);
-			if (arg > numargs || arg < 0)
+			if (arg >= numargs || arg < 0)
 			{
 				return -1;
 			}

@@ -235,6 +235,7 @@ namespace Alravia.Data
 			{
 				this.elements = new System.Collections.ArrayList();
 				this.elements.AddRange(source.Split(new char[]  {' ', '\t', '\n', '\r'}));
+				this.RemoveEmptyStrings();
 				this.source = source;
 			}
 

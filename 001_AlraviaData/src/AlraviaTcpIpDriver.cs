@@ -76,6 +76,7 @@ namespace Alravia.Data
 			}
 			catch (Exception)
 			{
+				errmsg = "The server dropped the connection";
 				try
 				{
 					skt.Close();
@@ -103,6 +104,7 @@ namespace Alravia.Data
 			}
 			catch (Exception)
 			{
+				errmsg = "The server dropped the connection";
 				try
 				{
 					skt.Close();
@@ -120,6 +122,7 @@ namespace Alravia.Data
 			}
 			catch (Exception)
 			{
+				errmsg = "The server dropped the connection";
 				try
 				{
 					skt.Close();
@@ -134,6 +137,7 @@ namespace Alravia.Data
 			if (rc <= 0)
 			{
 				errmsg = "The server dropped the connection";
+				close();
 				return -1;
 			}
 
@@ -152,10 +156,9 @@ namespace Alravia.Data
 					return -1;
 				}
 
-				TcpClient skt2;
+				TcpClient skt2 = new TcpClient();
 				try
 				{
-					skt2 = new TcpClient();
 					skt2.Connect(nodename, port);
 					skt = skt2;
 					skt.NoDelay = true;
@@ -163,6 +166,7 @@ namespace Alravia.Data
 				catch (Exception)
 				{
 					errmsg = "The server dropped the connection";
+					skt2.Close();
 					return -1;
 				}
 
@@ -173,6 +177,7 @@ namespace Alravia.Data
 				}
 				catch (Exception)
 				{
+					errmsg = "The server dropped the connection";
 					try
 					{
 						skt.Close();
@@ -228,7 +233,8 @@ namespace Alravia.Data
 				}
 				catch (System.IO.IOException)
 				{
-					continue;
+					errmsg = "Network read failure";
+					return -1;
 				}
 				catch (System.Exception)
 				{
@@ -259,7 +265,8 @@ namespace Alravia.Data
 				}
 				catch (System.IO.IOException)
 				{
-					continue;
+					errmsg = "Network read failure";
+					return -1;
 				}
 				catch (System.Exception)
 				{
@@ -385,7 +392,7 @@ namespace Alravia.Data
 
 		private int ReadFtpServerReply()
 		{
-			sbyte[] ReadBuff = new sbyte [1024];
+			byte[] ReadBuff = new byte [1025];
 			int rc;
 			int i, j, k;
 			bool continuationLine = true;
@@ -393,7 +400,7 @@ namespace Alravia.Data
 			{
 				try
 				{
-					rc = ftpin.Read(AlraviaSupportClass.ToByteArray(ReadBuff), 0, 1024);
+					rc = ftpin.Read(ReadBuff, 0, 1024);
 				}
 				catch (Exception)
 				{
@@ -405,7 +412,7 @@ namespace Alravia.Data
 					return 999;
 				}
 
-				ReadBuff[rc] = (sbyte) 0;
+				ReadBuff[rc] = (byte) 0;
 
 				bool isReadPending = true;
 				while (isReadPending)
@@ -424,11 +431,17 @@ namespace Alravia.Data
 							}
 							if (ReadBuff[i] == '\r')
 							{
+								// The next line, past "\r\n", moves to the front and is looked at
+								// in turn; a read that ended with this line needs another read.
 								k = 0;
-								for (j = i; j <= rc; j++)
+								for (j = i + 2; j <= rc; j++)
 								{
 									ReadBuff[k++] = ReadBuff[j];
 								}
+								rc = k - 1;
+								isReadPending = rc > 0;
+								continuationLine = rc <= 0;
+								break;
 							}
 						}
 					}
@@ -463,12 +476,12 @@ namespace Alravia.Data
 			return ReadFtpServerReply();
 		}
 
-		private int GetReplyCode(sbyte[] lpszServerReply)
+		private int GetReplyCode(byte[] lpszServerReply)
 		{
 			int ret;
 
-			sbyte saved = lpszServerReply[3];
-			lpszServerReply[3] = (sbyte) 0;
+			byte saved = lpszServerReply[3];
+			lpszServerReply[3] = (byte) 0;
 			ret = atoi(lpszServerReply);
 			lpszServerReply[3] = saved;
 

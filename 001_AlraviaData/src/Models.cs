@@ -385,11 +385,11 @@ namespace Alravia.Data
 		{
 			if (dataType == 'C')
 			{
-				return new string(("\"" + characterValue + "\"").ToCharArray());
+				return new string(("\"" + characterValue.Replace("\"", "\"\"") + "\"").ToCharArray());
 			}
 			else if (dataType == 'C' || dataType == 'M')
 			{
-				return new string(("\"" + characterValue + "\"").ToCharArray());
+				return new string(("\"" + characterValue.Replace("\"", "\"\"") + "\"").ToCharArray());
 			}
 			else if (dataType == 'N')
 			{
@@ -562,7 +562,7 @@ namespace Alravia.Data
 				min = parseInt(inBuf);
 				inBuf = buf.Substring(6,(8) - (6));
 				sec = parseInt(inBuf);
-				return new DateTime(0, 0, 0, hr, min,sec);
+				return new DateTime(1, 1, 1, hr, min,sec);
 			}
 		  
 			if (buf != null && buf.Length == 5)
@@ -591,7 +591,7 @@ namespace Alravia.Data
 
 			if (buf == null || buf.Length < 10)
 			{
-				return new DateTime(0, 0, 0, hr, min,sec);
+				return new DateTime(1, 1, 1, hr, min,sec);
 			}
 			year = "";
 			for (int i = 0; i < 4; i++)
@@ -705,7 +705,7 @@ namespace Alravia.Data
 				{
 					m = "0" + m;
 				}
-				if (val.Equals((i + 1) + ""))
+				if (val.Equals(m))
 				{
 					return m;
 				}
@@ -916,7 +916,7 @@ namespace Alravia.Data
 						else if (tempbuf[counter] != '0')
 						{
 							anyDigit = false;
-							if (isNegative)
+							if (isNegative && counter > 0)
 							{
 								tempbuf[counter - 1] = (byte) '-';
 							}
@@ -936,6 +936,7 @@ namespace Alravia.Data
 				{
 					tempn *= 10;
 				}
+				tempn = Math.Round(tempn, MidpointRounding.AwayFromZero);
 				for (int i = 0; i < 25; i++)
 				{
 					if (i == scale)
@@ -963,7 +964,7 @@ namespace Alravia.Data
 						{
 							tempbuf[counter - 1] = (byte) '0';
 						}
-						if (isNegative)
+						if (isNegative && counter > 1)
 						{
 							tempbuf[counter - 2] = (byte) '-';
 						}
@@ -979,7 +980,7 @@ namespace Alravia.Data
 					else if (tempbuf[counter] != '0')
 					{
 						anyDigit = false;
-						if (isNegative)
+						if (isNegative && counter > 0)
 						{
 							tempbuf[counter - 1] = (byte) '-';
 						}

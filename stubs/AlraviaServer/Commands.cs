@@ -82,7 +82,7 @@ namespace Alravia.Stubs
 					return true;
 				case "READBINARYFILE":
 				case "READBINARYFIELD":
-					ReadBinary(File(IntArg(1)), Math.Min(IntArg(2), 511), name == "READBINARYFIELD");
+					ReadBinary(File(IntArg(1)), IntArg(2), name == "READBINARYFIELD");
 					return true;
 				case "WRITEBINARYFILE":
 				case "WRITEBINARYFIELD":

@@ -272,6 +272,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
             AlraviaRecordset rs = m_connection.uas.openRecordSet(m_preparedcmdtext); 
             if (rs == null)
             {
+                closeConnection();
                 throw new System.InvalidOperationException("[AlraviaCommand.ExecuteReader] Failed to open Recordset:\r\n" + m_preparedcmdtext + " [Server error - " + m_connection.uas.getErrMessage() + "]");
             }
             reader = new AlraviaDataReader(rs, m_connection);
@@ -302,6 +303,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         int ans = m_connection.uas.SQLexecute(m_preparedcmdtext);
 		if (ans < 0)
 		{
+            closeConnection();
             throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.uas.getErrMessage() + "]");
         }
 		affected = m_connection.uas.sqlcnt();
@@ -334,6 +336,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 		// Failure is detected through the server error flag rather than through a return value.
 		if (m_connection.uas.getErr())
 		{
+			closeConnection();
 			throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.uas.getErrMessage() + "]");
 		}
 		affected = m_connection.uas.sqlcnt();
@@ -354,11 +357,11 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         {
             m_preparedcmdtext = DataAdapter.UpdateCommand.CommandText;
         }
-        else if (m_cmdtext == "INSERT INTO XXX VALUES ('')" && DataAdapter != null && DataAdapter.UpdateCommand != null)
+        else if (m_cmdtext == "INSERT INTO XXX VALUES ('')" && DataAdapter != null && DataAdapter.InsertCommand != null)
         {
             m_preparedcmdtext = DataAdapter.InsertCommand.CommandText;
         }
-        else if (m_cmdtext == "DELETE FROM XXX WHERE XXX" && DataAdapter != null && DataAdapter.UpdateCommand != null)
+        else if (m_cmdtext == "DELETE FROM XXX WHERE XXX" && DataAdapter != null && DataAdapter.DeleteCommand != null)
         {
             m_preparedcmdtext = DataAdapter.DeleteCommand.CommandText;
         }
@@ -552,7 +555,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         while (j < len)
         {
             ch = Char.ToUpper(m_cmdtext[j]);
-            if ((ch < 'A') || (ch > 'Z'))
+            if (((ch < 'A') || (ch > 'Z')) && !Char.IsDigit(ch) && ch != '_')
             {
                 break;
             }
@@ -567,9 +570,8 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         }
         else
         {
-            // The parameter's Value must be non-null because ToString is called on it before its
-            // type is checked.
-            string v = ((AlraviaParameter) Parameters[n]).Value.ToString();
+            // The value is written as text in the invariant culture; a null value gives "".
+            string v = Convert.ToString(((AlraviaParameter) Parameters[n]).Value, CultureInfo.InvariantCulture);
             System.Data.DbType dbType = ((AlraviaParameter) Parameters[n]).DbType;
             // String values are quoted with embedded quotes doubled, so O'Brien becomes
             // 'O''Brien'.
@@ -588,7 +590,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
             else if (dbType == System.Data.DbType.DateTime)
             {
                 sb.Append("{");
-                sb.Append(((DateTime) ((AlraviaParameter) Parameters[n]).Value).ToShortDateString());
+                sb.Append(((DateTime) ((AlraviaParameter) Parameters[n]).Value).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
                 sb.Append("}");
             }
             else
@@ -611,7 +613,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
             while (j < len)
             {
                 ch = Char.ToUpper(m_cmdtext[j]);
-                if ((ch < 'A') || (ch > 'Z'))
+                if (((ch < 'A') || (ch > 'Z')) && !Char.IsDigit(ch) && ch != '_')
                 {
                     break;
                 }
@@ -624,7 +626,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
             }
             else
             {
-                string v = ((AlraviaParameter) Parameters[n]).Value.ToString();
+                string v = Convert.ToString(((AlraviaParameter) Parameters[n]).Value, CultureInfo.InvariantCulture);
                 System.Data.DbType dbType = ((AlraviaParameter) Parameters[n]).DbType;
                 if (dbType == System.Data.DbType.String)
                 {
@@ -641,7 +643,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
                 else if (dbType == System.Data.DbType.DateTime)
                 {
                     sb.Append("{");
-                    sb.Append(((DateTime) ((AlraviaParameter) Parameters[n]).Value).ToShortDateString());
+                    sb.Append(((DateTime) ((AlraviaParameter) Parameters[n]).Value).ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
                     sb.Append("}");
                 }
                 else
@@ -660,14 +662,18 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
     }
 
     /// <summary>
-    /// An empty string, or text that parses as a finite double, is written raw. Anything else is
-    /// quoted with quotes doubled. For example, "12.5" is written as 12.5, while "abc" and "NaN"
-    /// are written as 'abc' and 'NaN'.
+    /// An empty string, as a database null gives, is written as NULL, and text that parses as a
+    /// finite double is written raw. Anything else is quoted with quotes doubled. For example,
+    /// "12.5" is written as 12.5, while "abc" and "NaN" are written as 'abc' and 'NaN'.
     /// </summary>
     private static void AppendValue(StringBuilder sb, string v)
     {
         double d;
-        if (v.Length == 0 || (Double.TryParse(v, NumberStyles.Float, null, out d) && !Double.IsNaN(d) && !Double.IsInfinity(d)))
+        if (v.Length == 0)
+        {
+            sb.Append("NULL");
+        }
+        else if (Double.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out d) && !Double.IsNaN(d) && !Double.IsInfinity(d))
         {
             sb.Append(v);
         }

@@ -163,8 +163,8 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
     public void BuildCommand(System.Data.StatementType st)
     {
         // A deleted row cannot be read, so no command is built for it and the adapter keeps its
-        // previous command.
-        if (RowIsDeleted())
+        // previous command. With no row, the placeholders are built.
+        if (m_CurrentDataRow != null && RowIsDeleted())
         {
             return;
         }
@@ -259,7 +259,7 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
             newv = m_CurrentDataRow[i, System.Data.DataRowVersion.Current];
             // Only columns that are found to differ are placed in the SET list, separated by
             // commas, for example "NAME='Smith',QTY=3".
-            if (oldv != newv)
+            if (!Equals(oldv, newv))
             {
                 if (j > 0)
                 {
@@ -281,8 +281,12 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
     private string GetColumnValue(object obj)
     {
         // Strings have trailing spaces removed and quotes doubled, then are quoted. Dates go
-        // through DateToString. All other values use ToString, so booleans become True or False. A
-        // null obj throws because GetType is called on it.
+        // through DateToString. A database null is NULL. All other values use ToString, so
+        // booleans become True or False. A null obj throws because GetType is called on it.
+        if (obj == DBNull.Value)
+        {
+            return "NULL";
+        }
         if (obj.GetType() == typeof(string))
         {
             string s = obj.ToString().TrimEnd();
@@ -329,7 +333,7 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
         for (int i = 0; i < m_CurrentDataRow.ItemArray.Length; i++)
         {
             // Fields of type 'M' and 'G' are not compared in the WHERE clause. Each remaining
-            // column becomes a bracketed term joined with "and", for example "(A='x') and (B=3)".
+            // column becomes a bracketed term joined with "and", for example "(A='x') and (B IS NULL)".
             // m_FieldTypes must match the row's columns in length and order.
             if (m_FieldTypes[i] != 'M' && m_FieldTypes[i] != 'G')
             {
@@ -343,8 +347,7 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
                     sql.Append("(");
                 }
                 sql.Append(m_CurrentDataRow.Table.Columns[i].ColumnName);
-                sql.Append("=");
-                sql.Append(GetColumnValue(oldv));
+                sql.Append(oldv == DBNull.Value ? " IS NULL" : "=" + GetColumnValue(oldv));
                 j++;
             }
         }
@@ -465,11 +468,12 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
     /// if the query failed</returns>
     public System.Data.DataTable GetSchemaTable(AlraviaDatabase uas, string selectCommand)
     {
-        // Everything from the first "WHERE" onwards is cut off, and a condition that is always
-        // false is appended, so the server returns column information without any rows. For
-        // example, "SELECT * FROM cust WHERE id=1" becomes "SELECT * FROM cust  where 0!=0". A
-        // "WHERE" found at position 0 is not cut.
+        // Everything from the first "WHERE", or else the first "ORDER BY", onwards is cut off, and
+        // a condition that is always false is appended, so the server returns column information
+        // without any rows. For example, "SELECT * FROM cust WHERE id=1" becomes "SELECT * FROM
+        // cust  where 0!=0". A "WHERE" found at position 0 is not cut.
         int n = selectCommand.ToUpper().IndexOf("WHERE");
+        if (n < 0) n = selectCommand.ToUpper().IndexOf("ORDER BY");
         string x = (n > 0) ? selectCommand.Substring(0, n) : selectCommand;
         AlraviaRecordset rs = uas.openRecordSet(x + " where 0!=0");
         // Returns null when the server rejects the query.
@@ -688,7 +692,7 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
             }
             row["IsKeyColumn"] = dd.index[i];
             row["IsAutoIncrement"] = false;
-            row["BaseSchemaName"] = false;
+            row["BaseSchemaName"] = "";
             row["BaseCatalogName"] = "";
             // Every field stores the same recordset alias, which also becomes the table name used
             // in the generated statements.

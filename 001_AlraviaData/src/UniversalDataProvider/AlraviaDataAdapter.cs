@@ -191,9 +191,7 @@ namespace Alravia.Data.UniversalDataProvider
 
 				if (m_connection == null) {	return "";	}
 
-				// The test is "> 0" rather than ">= 0", so a string that starts with "Gateway="
-				// returns "".
-				if ((idx = m_connection.ConnectionString.ToUpper().IndexOf("GATEWAY=")) > 0)
+				if ((idx = m_connection.ConnectionString.ToUpper().IndexOf("GATEWAY=")) >= 0)
 				{
 					string cs = m_connection.ConnectionString;
 					char c;
@@ -413,8 +411,9 @@ namespace Alravia.Data.UniversalDataProvider
 			}
 			catch
 			{
-				// Any failure returns -1 without closing the connection opened above; other
-				// overloads let the exception propagate.
+				// Any failure returns -1 after closing a connection opened above; other overloads
+				// let the exception propagate.
+				closeConnection();
 				return (-1);
 			}
 			closeConnection();
