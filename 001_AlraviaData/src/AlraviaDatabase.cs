@@ -518,7 +518,7 @@ namespace Alravia.Data
         public virtual bool isLocalHost()
         {
             // The local host is recognised by "?", the IPv4 loopback literal, or a host entry
-            // whose text starts with "localhost", compared case-insensitively.
+            // whose host name starts with "localhost", compared case-insensitively.
             return nodeName.Equals("?")
                 || nodeName.Equals("127.0.0.1")
                 || getInetAddress().ToLower().StartsWith("localhost");
