@@ -123,7 +123,7 @@ namespace Alravia.Data
 					// "0" goes before it and any sign one place further left, where the field has room.
 					if (temp[k] == '.')
 					{
-						if (temp[k - 1] == ' ')
+						if (k > 0 && temp[k - 1] == ' ')
 							temp[k - 1] = (byte) '0';
 
 						if (isNeg == true && k > 1)

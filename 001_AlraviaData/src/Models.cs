@@ -960,7 +960,7 @@ namespace Alravia.Data
 					}
 					if (tempbuf[counter] == '.')
 					{
-						if (tempbuf[counter - 1] == ' ')
+						if (counter > 0 && tempbuf[counter - 1] == ' ')
 						{
 							tempbuf[counter - 1] = (byte) '0';
 						}
