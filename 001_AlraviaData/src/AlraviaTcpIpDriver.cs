@@ -76,7 +76,6 @@ namespace Alravia.Data
 			}
 			catch (Exception)
 			{
-				errmsg = "The server dropped the connection";
 				try
 				{
 					skt.Close();
@@ -104,7 +103,6 @@ namespace Alravia.Data
 			}
 			catch (Exception)
 			{
-				errmsg = "The server dropped the connection";
 				try
 				{
 					skt.Close();
@@ -122,7 +120,6 @@ namespace Alravia.Data
 			}
 			catch (Exception)
 			{
-				errmsg = "The server dropped the connection";
 				try
 				{
 					skt.Close();
@@ -137,7 +134,6 @@ namespace Alravia.Data
 			if (rc <= 0)
 			{
 				errmsg = "The server dropped the connection";
-				close();
 				return -1;
 			}
 
@@ -156,9 +152,10 @@ namespace Alravia.Data
 					return -1;
 				}
 
-				TcpClient skt2 = new TcpClient();
+				TcpClient skt2;
 				try
 				{
+					skt2 = new TcpClient();
 					skt2.Connect(nodename, port);
 					skt = skt2;
 					skt.NoDelay = true;
@@ -166,7 +163,6 @@ namespace Alravia.Data
 				catch (Exception)
 				{
 					errmsg = "The server dropped the connection";
-					skt2.Close();
 					return -1;
 				}
 
@@ -177,7 +173,6 @@ namespace Alravia.Data
 				}
 				catch (Exception)
 				{
-					errmsg = "The server dropped the connection";
 					try
 					{
 						skt.Close();
@@ -392,7 +387,7 @@ namespace Alravia.Data
 
 		private int ReadFtpServerReply()
 		{
-			byte[] ReadBuff = new byte [1025];
+			byte[] ReadBuff = new byte [1024];
 			int rc;
 			int i, j, k;
 			bool continuationLine = true;
@@ -431,17 +426,11 @@ namespace Alravia.Data
 							}
 							if (ReadBuff[i] == '\r')
 							{
-								// The next line, past "\r\n", moves to the front and is looked at
-								// in turn; a read that ended with this line needs another read.
 								k = 0;
-								for (j = i + 2; j <= rc; j++)
+								for (j = i; j <= rc; j++)
 								{
 									ReadBuff[k++] = ReadBuff[j];
 								}
-								rc = k - 1;
-								isReadPending = rc > 0;
-								continuationLine = rc <= 0;
-								break;
 							}
 						}
 					}

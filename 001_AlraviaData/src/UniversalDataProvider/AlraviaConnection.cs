@@ -223,8 +223,8 @@ namespace Alravia.Data.UniversalDataProvider
 		}
 
 		/// <summary>
-		/// Keys are case-insensitive and trimmed, and unknown keys are ignored. A value keeps any
-		/// further '=', so "pwd=a=b" yields "a=b". When a key repeats, the last one wins.
+		/// Keys are case-insensitive and trimmed, and unknown keys are ignored. A value is cut at
+		/// the second '=', so "pwd=a=b" yields "a". When a key repeats, the last one wins.
 		/// </summary>
 		internal void parseConnectionString(string connectionString)
 		{
@@ -232,7 +232,7 @@ namespace Alravia.Data.UniversalDataProvider
 			int cnt = parts.Length;
 			for (int i = 0 ; i < cnt ; ++i)
 			{
-				string [] nameValue = parts[i].Split("=".ToCharArray(), 2);
+				string [] nameValue = parts[i].Split("=".ToCharArray());
 				string name = nameValue[0].ToLower().Trim();
 				string value;
 
