@@ -1397,13 +1397,17 @@ namespace Alravia.Data
 			// in parts.
 			if (len > MAX_RSI_PKTSIZE / 4)
 			{
-				byte[] rest = new byte[len - MAX_RSI_PKTSIZE / 4];
-				Array.Copy(binbuffer, MAX_RSI_PKTSIZE / 4, rest, 0, rest.Length);
-				if (writeBinaryFile(port, handle, binbuffer, MAX_RSI_PKTSIZE / 4) < 0)
+				byte[] part = new byte[MAX_RSI_PKTSIZE / 4];
+				for (int pos = 0; pos < len; pos += part.Length)
 				{
-					return -1;
+					int n = Math.Min(part.Length, len - pos);
+					Array.Copy(binbuffer, pos, part, 0, n);
+					if (writeBinaryFile(port, handle, part, n) < 0)
+					{
+						return -1;
+					}
 				}
-				return writeBinaryFile(port, handle, rest, rest.Length);
+				return 0;
 			}
 			byte[] hexbuf = new byte[len * 2];
 			int byte_val;
@@ -1577,13 +1581,17 @@ namespace Alravia.Data
 			// in parts.
 			if (len > MAX_RSI_PKTSIZE / 4)
 			{
-				byte[] rest = new byte[len - MAX_RSI_PKTSIZE / 4];
-				Array.Copy(binbuffer, MAX_RSI_PKTSIZE / 4, rest, 0, rest.Length);
-				if (writeField(port, handle, binbuffer, MAX_RSI_PKTSIZE / 4) < 0)
+				byte[] part = new byte[MAX_RSI_PKTSIZE / 4];
+				for (int pos = 0; pos < len; pos += part.Length)
 				{
-					return -1;
+					int n = Math.Min(part.Length, len - pos);
+					Array.Copy(binbuffer, pos, part, 0, n);
+					if (writeField(port, handle, part, n) < 0)
+					{
+						return -1;
+					}
 				}
-				return writeField(port, handle, rest, rest.Length);
+				return 0;
 			}
 			byte[] hexbuf = new byte[len * 2];
 			int byte_val;
