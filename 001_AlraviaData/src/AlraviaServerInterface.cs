@@ -3327,32 +3327,28 @@ namespace Alravia.Data
 			}
 			byte[] bytes = new byte[s.Length];
 			int i = 0;
-			int j = 0;
 			while (i < s.Length)
 			{
-				bytes[j] = (byte) s[i];
+				bytes[i] = (byte) s[i];
 				i++;
-				j++;
 			}
 			DesCipher cipher = new DesCipher("KEY_HERE");
 			byte[] cipherText = cipher.encrypt(bytes);
 			return toHexBuffer(cipherText);
 		}
 
-		private string byteypt(string s)
+		private string decrypt(string s)
 		{
 			byte[] bytes = new byte[s.Length];
 			int i = 0;
-			int j = 0;
 			while (i < s.Length)
 			{
-				bytes[j] = (byte) s[i];
+				bytes[i] = (byte) s[i];
 				i++;
-				j++;
 			}
 			DesCipher cipher = new DesCipher("KEY_HERE");
-			byte[] cipherText = cipher.byteypt(bytes);
-			return AlraviaSupportClass.ConvertToString(cipherText, 0, 0, s.Length);
+			byte[] plainText = cipher.decrypt(bytes);
+			return AlraviaSupportClass.ConvertToString(plainText, 0, 0, s.Length);
 		}
 
 

@@ -11,8 +11,8 @@ namespace Alravia.Data
 		internal const int IPPORT_FTP = 21;
 
 		private TcpClient skt;
-		private NetworkStream in_Renamed;
-		private NetworkStream out_Renamed;
+		private NetworkStream input;
+		private NetworkStream output;
 		private TcpClient ftpskt;
 		private System.IO.Stream ftpin;
 		private System.IO.Stream ftpout;
@@ -71,8 +71,8 @@ namespace Alravia.Data
 
 			try
 			{
-				out_Renamed = skt.GetStream();
-				in_Renamed = skt.GetStream();
+				output = skt.GetStream();
+				input = skt.GetStream();
 			}
 			catch (Exception)
 			{
@@ -88,18 +88,16 @@ namespace Alravia.Data
 			}
 
 			int i = 0;
-			int j = 0;
 			while (i < servername.Length)
 			{
-				buf[j] = (byte) servername[i];
+				buf[i] = (byte) servername[i];
 				i++;
-				j++;
 			}
-			buf[servername.Length] = (byte) 0;
+			buf[servername.Length] = 0;
 			try
 			{
-				out_Renamed.Write(buf, 0, servername.Length);
-				out_Renamed.Flush();
+				output.Write(buf, 0, servername.Length);
+				output.Flush();
 			}
 			catch (Exception)
 			{
@@ -116,7 +114,7 @@ namespace Alravia.Data
 
 			try
 			{
-				rc = in_Renamed.Read(buf, 0, 10);
+				rc = input.Read(buf, 0, 10);
 			}
 			catch (Exception)
 			{
@@ -137,7 +135,7 @@ namespace Alravia.Data
 				return -1;
 			}
 
-			buf[rc] = (byte) 0;
+			buf[rc] = 0;
 			port = atoi(buf);
 
 			if (port != DB_RSIBASE)
@@ -168,8 +166,8 @@ namespace Alravia.Data
 
 				try
 				{
-					out_Renamed = skt.GetStream();
-					in_Renamed = skt.GetStream();
+					output = skt.GetStream();
+					input = skt.GetStream();
 				}
 				catch (Exception)
 				{
@@ -224,7 +222,7 @@ namespace Alravia.Data
 			{
 				try
 				{
-					rc = in_Renamed.Read(pkt, j, i - j);
+					rc = input.Read(pkt, j, i - j);
 				}
 				catch (System.IO.IOException)
 				{
@@ -256,7 +254,7 @@ namespace Alravia.Data
 			{
 				try
 				{
-					rc = in_Renamed.Read(pkt, i, msglen - i);
+					rc = input.Read(pkt, i, msglen - i);
 				}
 				catch (System.IO.IOException)
 				{
@@ -279,11 +277,11 @@ namespace Alravia.Data
 
 		public int write(byte[] pkt, int size)
 		{
-			int SEND_STRUCT_LENGTH = rsi.getpkt_len(pkt);
+			int length = rsi.getpkt_len(pkt);
 			try
 			{
-				out_Renamed.Write(pkt, 0, SEND_STRUCT_LENGTH);
-				out_Renamed.Flush();
+				output.Write(pkt, 0, length);
+				output.Flush();
 			}
 			catch (Exception)
 			{
@@ -291,7 +289,7 @@ namespace Alravia.Data
 				return -1;
 			}
 
-			return SEND_STRUCT_LENGTH;
+			return length;
 		}
 
 		private int validate(string nodename, string username, string password)
@@ -362,7 +360,7 @@ namespace Alravia.Data
 				code = SendFtpServerCommand(Commands[j++]);
 			} while (j < 2 && code < 400);
 
-			return ((code < 400)?true:false);
+			return code < 400;
 		}
 
 		/// <summary>
@@ -382,7 +380,7 @@ namespace Alravia.Data
 				code = SendFtpServerCommand(Commands[j++]);
 			} while (j < 1 && code < 400);
 
-			return ((code < 400)?true:false);
+			return code < 400;
 		}
 
 		private int ReadFtpServerReply()
@@ -407,7 +405,7 @@ namespace Alravia.Data
 					return 999;
 				}
 
-				ReadBuff[rc] = (byte) 0;
+				ReadBuff[rc] = 0;
 
 				bool isReadPending = true;
 				while (isReadPending)
@@ -444,12 +442,10 @@ namespace Alravia.Data
 		{
 			sbyte[] SendBuffPtr = new sbyte [Command.Length];
 			int i = 0;
-			int j = 0;
 			while (i < Command.Length)
 			{
-				SendBuffPtr[j] = (sbyte) Command[i];
+				SendBuffPtr[i] = (sbyte) Command[i];
 				i++;
-				j++;
 			}
 
 			try
@@ -470,7 +466,7 @@ namespace Alravia.Data
 			int ret;
 
 			byte saved = lpszServerReply[3];
-			lpszServerReply[3] = (byte) 0;
+			lpszServerReply[3] = 0;
 			ret = atoi(lpszServerReply);
 			lpszServerReply[3] = saved;
 
@@ -496,7 +492,7 @@ namespace Alravia.Data
 		private static int strlen(sbyte[] buf)
 		{
 			int i = 0;
-			while (buf[i] != (short) 0)
+			while (buf[i] != 0)
 			{
 				i++;
 			}
@@ -505,7 +501,7 @@ namespace Alravia.Data
 		private static int strlen(byte[] buf)
 		{
 			int i = 0;
-			while (buf[i] != (byte) 0)
+			while (buf[i] != 0)
 			{
 				i++;
 			}

@@ -32,7 +32,7 @@ namespace Alravia.Data
 		/// <summary>
 		/// The inverse of encrypt; the zero bytes that filled the last block stay at the end.
 		/// </summary>
-		public byte[] byteypt(byte[] cipherText)
+		public byte[] decrypt(byte[] cipherText)
 		{
 			return des.CreateDecryptor().TransformFinalBlock(cipherText, 0, cipherText.Length);
 		}

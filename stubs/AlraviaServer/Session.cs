@@ -324,7 +324,7 @@ namespace Alravia.Stubs
 		{
 			if (hex.Length % 16 != 0 || !System.Text.RegularExpressions.Regex.IsMatch(hex, "^[0-9A-Fa-f]+$"))
 				return null;
-			byte[] plain = new DesCipher("KEY_HERE").byteypt(FromHex(hex));
+			byte[] plain = new DesCipher("KEY_HERE").decrypt(FromHex(hex));
 			return Encoding.ASCII.GetString(plain).TrimEnd('\0');
 		}
 
