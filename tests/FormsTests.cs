@@ -105,7 +105,7 @@ namespace Alravia.Tests
 			Assert.Equal(window.Height - 40, window.Grid.Height);
 
 			window.Activate();
-			Assert.True(window.Controls.Find("panel1", true)[0].Visible);
+			Assert.True(window.Controls.Find("buttonPanel", true)[0].Visible);
 			Assert.Equal(" 3 record(s) selected.", window.Controls.Find("info", true)[0].Text);
 
 			Click(window, "btnLast");
@@ -117,7 +117,7 @@ namespace Alravia.Tests
 			Click(window, "btnPgup");
 			Assert.Equal(0, window.Position);
 
-			Click(window, "button1");
+			Click(window, "btnAdd");
 			Assert.Equal(4, window.Count);
 			Assert.Equal(3, window.Position);
 			Click(window, "btnCancel");

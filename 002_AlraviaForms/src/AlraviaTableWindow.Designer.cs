@@ -9,9 +9,9 @@ namespace Alravia.Forms
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.panel1 = new System.Windows.Forms.Panel();
+			this.buttonPanel = new System.Windows.Forms.Panel();
 			this.info = new System.Windows.Forms.Label();
-			this.button1 = new System.Windows.Forms.Button();
+			this.btnAdd = new System.Windows.Forms.Button();
 			this.btnLast = new System.Windows.Forms.Button();
 			this.btnPgDn = new System.Windows.Forms.Button();
 			this.btnPgup = new System.Windows.Forms.Button();
@@ -20,28 +20,28 @@ namespace Alravia.Forms
 			this.btnDelete = new System.Windows.Forms.Button();
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.btnOk = new System.Windows.Forms.Button();
-			this.panel2 = new System.Windows.Forms.Panel();
+			this.gridPanel = new System.Windows.Forms.Panel();
 			this.alraviaDataGrid1 = new Alravia.Forms.AlraviaDataGrid();
-			this.panel1.SuspendLayout();
-			this.panel2.SuspendLayout();
+			this.buttonPanel.SuspendLayout();
+			this.gridPanel.SuspendLayout();
 			this.SuspendLayout();
 			// 
-			// panel1
+			// buttonPanel
 			// 
-			this.panel1.Controls.Add(this.info);
-			this.panel1.Controls.Add(this.button1);
-			this.panel1.Controls.Add(this.btnLast);
-			this.panel1.Controls.Add(this.btnPgDn);
-			this.panel1.Controls.Add(this.btnPgup);
-			this.panel1.Controls.Add(this.btnFirst);
-			this.panel1.Controls.Add(this.btnRequery);
-			this.panel1.Controls.Add(this.btnDelete);
-			this.panel1.Controls.Add(this.btnCancel);
-			this.panel1.Controls.Add(this.btnOk);
-			this.panel1.Dock = System.Windows.Forms.DockStyle.Bottom;
-			this.panel1.Height = 40;
-			this.panel1.Name = "panel1";
-			this.panel1.Visible = false;
+			this.buttonPanel.Controls.Add(this.info);
+			this.buttonPanel.Controls.Add(this.btnAdd);
+			this.buttonPanel.Controls.Add(this.btnLast);
+			this.buttonPanel.Controls.Add(this.btnPgDn);
+			this.buttonPanel.Controls.Add(this.btnPgup);
+			this.buttonPanel.Controls.Add(this.btnFirst);
+			this.buttonPanel.Controls.Add(this.btnRequery);
+			this.buttonPanel.Controls.Add(this.btnDelete);
+			this.buttonPanel.Controls.Add(this.btnCancel);
+			this.buttonPanel.Controls.Add(this.btnOk);
+			this.buttonPanel.Dock = System.Windows.Forms.DockStyle.Bottom;
+			this.buttonPanel.Height = 40;
+			this.buttonPanel.Name = "buttonPanel";
+			this.buttonPanel.Visible = false;
 			// 
 			// btnOk
 			// 
@@ -115,14 +115,14 @@ namespace Alravia.Forms
 			this.btnLast.Text = "Last";
 			this.btnLast.Click += new System.EventHandler(this.btnLast_Click);
 			// 
-			// button1
+			// btnAdd
 			// 
-			this.button1.Location = new System.Drawing.Point(516, 8);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(60, 24);
-			this.button1.TabIndex = 8;
-			this.button1.Text = "Add";
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.btnAdd.Location = new System.Drawing.Point(516, 8);
+			this.btnAdd.Name = "btnAdd";
+			this.btnAdd.Size = new System.Drawing.Size(60, 24);
+			this.btnAdd.TabIndex = 8;
+			this.btnAdd.Text = "Add";
+			this.btnAdd.Click += new System.EventHandler(this.btnAdd_Click);
 			// 
 			// info
 			// 
@@ -131,11 +131,11 @@ namespace Alravia.Forms
 			this.info.Name = "info";
 			this.info.Text = "";
 			// 
-			// panel2
+			// gridPanel
 			// 
-			this.panel2.Controls.Add(this.alraviaDataGrid1);
-			this.panel2.Location = new System.Drawing.Point(0, 0);
-			this.panel2.Name = "panel2";
+			this.gridPanel.Controls.Add(this.alraviaDataGrid1);
+			this.gridPanel.Location = new System.Drawing.Point(0, 0);
+			this.gridPanel.Name = "gridPanel";
 			// 
 			// alraviaDataGrid1
 			// 
@@ -146,13 +146,13 @@ namespace Alravia.Forms
 			// 
 			// AlraviaTableWindow
 			// 
-			this.Controls.Add(this.panel2);
-			this.Controls.Add(this.panel1);
+			this.Controls.Add(this.gridPanel);
+			this.Controls.Add(this.buttonPanel);
 			this.Size = new System.Drawing.Size(640, 400);
 			this.Layout += new System.Windows.Forms.LayoutEventHandler(this.AlraviaTableWindow_Layout);
-			this.panel1.ResumeLayout(false);
-			this.panel1.PerformLayout();
-			this.panel2.ResumeLayout(false);
+			this.buttonPanel.ResumeLayout(false);
+			this.buttonPanel.PerformLayout();
+			this.gridPanel.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
 

@@ -14,7 +14,7 @@ namespace Alravia.Forms
 	{
 		#region Declarations
 
-		private System.Windows.Forms.Panel panel1;
+		private System.Windows.Forms.Panel buttonPanel;
 		private System.Windows.Forms.Button btnOk;
 		private System.Windows.Forms.Button btnCancel;
 		private System.Windows.Forms.Button btnDelete;
@@ -24,9 +24,9 @@ namespace Alravia.Forms
 		private System.Windows.Forms.Button btnPgup;
 		private System.Windows.Forms.Button btnPgDn;
 		private System.Windows.Forms.Button btnLast;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button btnAdd;
 		private System.Windows.Forms.Label info;
-		private System.Windows.Forms.Panel panel2;
+		private System.Windows.Forms.Panel gridPanel;
 		/// <summary>
 		/// Hosted grid; most members below pass straight through to it.
 		/// </summary>
@@ -242,7 +242,7 @@ namespace Alravia.Forms
 		public void Activate()
 		{
 			alraviaDataGrid1.Activate();
-			panel1.Visible = true ;
+			buttonPanel.Visible = true ;
 
 			// Count comes from the newly bound table, so a 3-row result reads " 3 record(s)
 			// selected.".
@@ -303,13 +303,13 @@ namespace Alravia.Forms
 
 
 		/// <summary>
-		/// The grid and panel2 fill the height panel1 leaves free; a 400-pixel panel with a
-		/// 40-pixel panel1 gives 360.
+		/// The grid and gridPanel fill the height buttonPanel leaves free; a 400-pixel panel with a
+		/// 40-pixel buttonPanel gives 360.
 		/// </summary>
 		private void AlraviaTableWindow_Layout(object sender, System.Windows.Forms.LayoutEventArgs e)
 		{
-			panel2.Size = new Size( this.Width , this.Height - panel1.Height );
-			alraviaDataGrid1.Size = new Size( this.Width , this.Height - panel1.Height );
+			gridPanel.Size = new Size( this.Width , this.Height - buttonPanel.Height );
+			alraviaDataGrid1.Size = new Size( this.Width , this.Height - buttonPanel.Height );
 		
 		}
 
@@ -317,7 +317,7 @@ namespace Alravia.Forms
 		/// Count is read before Add, so with 4 rows the new row sits at index 4 and the position is
 		/// set to 5.
 		/// </summary>
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnAdd_Click(object sender, System.EventArgs e)
 		{
 			int index = this.Count ;
 
