@@ -950,49 +950,49 @@ namespace Alravia.Data
         {
             // Copying through a char array makes a null argument throw here, not later during
             // connect. The same applies to the setters below.
-            this.nodeName = new String(nodeName.ToCharArray());
+            this.nodeName = nodeName;
         }
 
         /// <summary>Sets the User Name for the AlraviaDatabase object so that
         /// no userName needs to be passed to the connect method.</summary>
         public virtual void setUserName(String userName)
         {
-            this.userName = new String(userName.ToCharArray());
+            this.userName = userName;
         }
 
         /// <summary>Sets the User Password for the AlraviaDatabase object so that
         /// no password needs to be passed to the connect method.</summary>
         public virtual void setPassword(String password)
         {
-            this.password = new String(password.ToCharArray());
+            this.password = password;
         }
 
         /// <summary>Sets the Data Source for the AlraviaDatabase object so
         /// that no database needs to be passed to the connect method.</summary>
         public virtual void setDataSource(String dataSource)
         {
-            this.dataSource = new String(dataSource.ToCharArray());
+            this.dataSource = dataSource;
         }
 
         /// <summary>Sets the database for the AlraviaDatabase object so
         /// that no database needs to be passed to the connect method.</summary>
         public virtual void setDatabase(String database)
         {
-            this.database = new String(database.ToCharArray());
+            this.database = database;
         }
 
         /// <summary>Sets the dataSourceType for the AlraviaDatabase object so that
         /// no dataSourceType needs to be passed to the connect method.</summary>
         public virtual void setDataSourceType(String dataSourceType)
         {
-            this.dataSourceType = new String(dataSourceType.ToCharArray());
+            this.dataSourceType = dataSourceType;
         }
 
         /// <summary>Sets the data SourceOptions for the AlraviaDatabase object so
         /// that no dataSourceOptions needs to be passed to the connect method.</summary>
         public virtual void setDataSourceOptions(String dataSourceOptions)
         {
-            this.dataSourceOptions = new String(dataSourceOptions.ToCharArray());
+            this.dataSourceOptions = dataSourceOptions;
         }
 
         /// <summary>Sets the DataPath for the AlraviaDatabase object so that
@@ -1638,7 +1638,7 @@ namespace Alravia.Data
                 else
                     buffer.Append(c);
             }
-            return new String(buffer.ToString().ToCharArray());
+            return buffer.ToString();
         }
 
         private void setPath()
@@ -1745,7 +1745,7 @@ namespace Alravia.Data
             {
                 // Tokens are trimmed, so "odbc : SQLServer" gives "odbc" and "SQLServer".
                 token = tokenizer.NextToken().Trim();
-                stringList.Add(new String(token.ToCharArray()));
+                stringList.Add(token);
                 count++;
             }
             String[] stringArray = new String[stringList.Count];

@@ -31,9 +31,9 @@ namespace Alravia.Data
 		/// </summary>
 		public virtual void copyTo(AlraviaProtectionInfoDef to)
 		{
-			to.ReadOnly = new string(this.ReadOnly.ToCharArray());
-			to.Update = new string(this.Update.ToCharArray());
-			to.Hidden = new string(this.Hidden.ToCharArray());
+			to.ReadOnly = this.ReadOnly;
+			to.Update = this.Update;
+			to.Hidden = this.Hidden;
 		}
 	}
 }

@@ -1877,7 +1877,7 @@ namespace Alravia.Data
 		{
 			// The database name is stored even when closed, and it is opened now only if a
 			// recordset is already open.
-			this.database = new String(s.ToCharArray());
+			this.database = s;
 
 			if(this.kaleidoscope == null || recordSet < 0)
 			{
@@ -1903,7 +1903,7 @@ namespace Alravia.Data
 		/// </summary>
 		public virtual void setDataSourceType(String s)
 		{
-			dataSourceType = new String(s.ToCharArray());
+			dataSourceType = s;
 		}
 
 		/// <summary>
@@ -1935,12 +1935,12 @@ namespace Alravia.Data
 		/// </summary>
 		public virtual void setDataSourceOptions(String s)
 		{
-			dataSourceOptions = new String(s.ToCharArray());
+			dataSourceOptions = s;
 		}
 
 		public virtual void setTransactionLevel(String level)
 		{
-			transactionLevel = new String(level.ToCharArray());
+			transactionLevel = level;
 		}
 
 		public virtual String getTransactionLevel()
@@ -2108,7 +2108,7 @@ namespace Alravia.Data
 		/// </summary>
 		public virtual void setIndex(System.String tag)
 		{
-			index = new String(tag.ToCharArray());
+			index = tag;
 
 			if(this.kaleidoscope == null || recordSet < 0)
 			{
@@ -2126,7 +2126,7 @@ namespace Alravia.Data
 		public virtual void setSort(System.String tag)
 		{
 
-			_sort = new String(tag.ToCharArray());
+			_sort = tag;
 
 			if(this.kaleidoscope == null || recordSet < 0)
 			{
@@ -2158,7 +2158,7 @@ namespace Alravia.Data
 		/// </summary>
 		public virtual void setFilter(System.String filter)
 		{
-			this.filter = new String(filter.ToCharArray());
+			this.filter = filter;
 
 			if(this.kaleidoscope == null || recordSet < 0)
 			{
@@ -2657,48 +2657,48 @@ namespace Alravia.Data
 		/// </summary>
 		private bool setGateway(String s)
 		{
-			gateway = new String(s.ToCharArray());
+			gateway = s;
 
 			// Known server prefixes become the gateway type. Any other text goes to loadGateway,
 			// which also accepts "mysql:" and rejects blank text.
 			if(gateway.StartsWith("odbc:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.StartsWith("jdbc:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.ToLower().StartsWith("netdataobject:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.StartsWith("oracle:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.StartsWith("informix:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.StartsWith("db2:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.StartsWith("sybase:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else if(gateway.StartsWith("ingres:"))
 			{
-				gatewayType = new String(s.ToCharArray());
+				gatewayType = s;
 				return true;
 			}
 			else
@@ -2714,47 +2714,47 @@ namespace Alravia.Data
 
 			if(f.StartsWith("odbc:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.StartsWith("jdbc:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.ToLower().StartsWith("netdataobject:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.StartsWith("oracle:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			if(f.StartsWith("informix:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.StartsWith("sybase:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.StartsWith("ingres:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.StartsWith("db2:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else if(f.StartsWith("mysql:"))
 			{
-				gatewayType = new String(f.ToCharArray());
+				gatewayType = f;
 				return true;
 			}
 			else
@@ -3455,7 +3455,7 @@ namespace Alravia.Data
 				sb.Append(c);
 			}
 
-			return new String(sb.ToString().ToCharArray());
+			return sb.ToString();
 		}
 
 		/// <summary>

@@ -196,11 +196,11 @@ namespace Alravia.Data
 				return (-1);
 			}
 			tcpipTab[port] = tcpip;
-			g_servername[port] = new string(servername.ToCharArray());
-			g_nodename[port] = new string(nodename.ToCharArray());
-			g_username[port] = new string(username.ToCharArray());
-			g_password[port] = new string(password.ToCharArray());
-			g_database[port] = new string(database.ToCharArray());
+			g_servername[port] = servername;
+			g_nodename[port] = nodename;
+			g_username[port] = username;
+			g_password[port] = password;
+			g_database[port] = database;
 
 			//Login as an RDBMS client
 			pkt_argv[0] = nodename;
@@ -211,7 +211,7 @@ namespace Alravia.Data
             pkt_argv[5] = productID;
 
 			setup_pkt(pkt, PKT_TYPE_START, 0, 6, pkt_argv);
-			retval = sendpkt(port, pkt, TRUE_Renamed);
+			retval = sendpkt(port, pkt, true);
 
 			if (retval != PKT_TYPE_OK)
 			{
@@ -277,7 +277,7 @@ namespace Alravia.Data
 			pkt_argv[0] = "TABLECONSTRAINTS";
 			pkt_argv[1] = table_id.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			int retval = sendpkt(port, pkt, TRUE_Renamed);
+			int retval = sendpkt(port, pkt, true);
 			if (retval != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -293,7 +293,7 @@ namespace Alravia.Data
 					if (str1[k] == ':')
 					{
 						str2 = str1.Substring(k + 1);
-						str1 = str1.Substring(0, (k) - (0));
+						str1 = str1.Substring(0, k);
 						break;
 					}
 				}
@@ -353,7 +353,7 @@ namespace Alravia.Data
 				pkt_argv[1] = table_id.ToString();
 				pkt_argv[2] = i.ToString();
 				setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-				retval = sendpkt(port, pkt, TRUE_Renamed);
+				retval = sendpkt(port, pkt, true);
 				if (retval != PKT_TYPE_OK)
 				{
 					return (-1);
@@ -369,7 +369,7 @@ namespace Alravia.Data
 						if (str1[k] == ':')
 						{
 							str2 = str1.Substring(k + 1);
-							str1 = str1.Substring(0, (k) - (0));
+							str1 = str1.Substring(0, k);
 							break;
 						}
 					}
@@ -456,7 +456,7 @@ namespace Alravia.Data
 		{
 			disconnect_server(port);
 			setup_pkt(pkt, PKT_TYPE_STOP, 0, 0, pkt_argv);
-			sendpkt(port, pkt, FALSE_Renamed);
+			sendpkt(port, pkt, false);
 			/* Just close the connection explicitly */
 			tcpipTab[port].close();
 			portmap[port] = false;
@@ -796,7 +796,7 @@ namespace Alravia.Data
 			/* Send the FINDFILES request */
 			pkt_argv[0] = pattern;
 			setup_pkt(pkt, PKT_TYPE_ODBC_TABLELIST, 0, 1, pkt_argv);
-			status = sendpkt(port, pkt, FALSE_Renamed);
+			status = sendpkt(port, pkt, false);
 			file_no = 0;
 
 			/* Read back the file names returned. This could be
@@ -907,7 +907,7 @@ namespace Alravia.Data
 		{
 			pkt_argv[0] = command;
 			setup_pkt(pkt, PKT_TYPE_ODBC_EXECUTE, 0, 1, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status == PKT_TYPE_OK || status == PKT_TYPE_MIRAGE)
 			{
 				return 0;
@@ -948,7 +948,7 @@ namespace Alravia.Data
 			pkt_argv[2] = varAndValue;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
 			//send it
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -973,7 +973,7 @@ namespace Alravia.Data
 			pkt_argv[1] = classname;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
 			//send it
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return 0;
@@ -990,14 +990,12 @@ namespace Alravia.Data
 		/// </summary>
 		public int releaseObject(int port, int objectId)
 		{
-			string id;
-			id = new string("".ToCharArray());
 			//Setup the command packet
 			pkt_argv[0] = "RELEASEOBJECT";
 			pkt_argv[1] = objectId.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
 			//send it
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1040,7 +1038,7 @@ namespace Alravia.Data
 			pkt_argv[3] = varAndValue;
 			//send packet
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1097,7 +1095,7 @@ namespace Alravia.Data
 		/// </summary>
 		private int getVariable(int port, AlraviaVariable rv)
 		{
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			string value = getpkt_argument(pkt, 0);
 			if (status != PKT_TYPE_OK || value == null || value.Length < 2 || value[1] != ':')
 			{
@@ -1155,7 +1153,7 @@ namespace Alravia.Data
 			pkt_argv[1] = filename;
 			pkt_argv[2] = filemode;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1179,14 +1177,14 @@ namespace Alravia.Data
 			int status;
 
 
-			string linebuf = new string("".ToCharArray());
+			string linebuf = "";
 			byte[] buffer = new byte[(maxlen + 1) + 512];
 			//
 			pkt_argv[0] = "READTEXTFILE";
 			pkt_argv[1] = handle.ToString();
 			pkt_argv[2] = maxlen.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return null;
@@ -1213,13 +1211,13 @@ namespace Alravia.Data
 			int status;
 
 
-			string linebuf = new string("".ToCharArray());
+			string linebuf = "";
 			byte[] buffer = new byte[4096];
 			//
 			pkt_argv[0] = "READTEXTFILE";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return null;
@@ -1248,7 +1246,7 @@ namespace Alravia.Data
 			pkt_argv[1] = handle.ToString();
 			pkt_argv[2] = textline;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1264,11 +1262,11 @@ namespace Alravia.Data
 		{
 			string linebuf;
 
-			linebuf = new string("".ToCharArray());
+			linebuf = "";
 			pkt_argv[0] = "CLOSETEXTFILE";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1301,7 +1299,7 @@ namespace Alravia.Data
 			pkt_argv[1] = filename;
 			pkt_argv[2] = filemode;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1330,7 +1328,7 @@ namespace Alravia.Data
 			pkt_argv[1] = handle.ToString();
 			pkt_argv[2] = len.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1372,7 +1370,7 @@ namespace Alravia.Data
 			pkt_argv[2] = pos.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
 			//send it
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1428,7 +1426,7 @@ namespace Alravia.Data
 			pkt_argv[2] = len.ToString();
 			pkt_argv[3] = AlraviaSupportClass.ConvertToString(hexbuf, 0, 0, len * 2);
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1446,11 +1444,11 @@ namespace Alravia.Data
 		{
 			string linebuf;
 
-			linebuf = new string("".ToCharArray());
+			linebuf = "";
 			pkt_argv[0] = "CLOSEBINARYFILE";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1480,7 +1478,7 @@ namespace Alravia.Data
 			pkt_argv[1] = fieldname;
 			pkt_argv[2] = filemode;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1509,7 +1507,7 @@ namespace Alravia.Data
 			pkt_argv[1] = handle.ToString();
 			pkt_argv[2] = len.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1556,7 +1554,7 @@ namespace Alravia.Data
 			pkt_argv[2] = pos.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
 			//send it
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -1611,7 +1609,7 @@ namespace Alravia.Data
 			pkt_argv[2] = len.ToString();
 			pkt_argv[3] = AlraviaSupportClass.ConvertToString(hexbuf, 0, 0, len * 2);
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -1628,11 +1626,11 @@ namespace Alravia.Data
 		{
 			string linebuf;
 
-			linebuf = new string("".ToCharArray());
+			linebuf = "";
 			pkt_argv[0] = "CLOSEBINARYFIELD";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -1654,7 +1652,7 @@ namespace Alravia.Data
 			pkt_argv[3] = g_database[port];
 
 			setup_pkt(pkt, PKT_TYPE_CONNECT, 0, 4, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status == PKT_TYPE_OK)
 			{
 				return 0;
@@ -1667,7 +1665,7 @@ namespace Alravia.Data
 		{
 			/* Setup the DISCONNECT packet */
 			setup_pkt(pkt, PKT_TYPE_DISCONNECT, 0, 0, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status == PKT_TYPE_OK)
 			{
 				return 0;
@@ -1687,14 +1685,14 @@ namespace Alravia.Data
 				pkt_argv[0] = "1";
 				pkt_argv[1] = logfile;
 				setup_pkt(pkt, PKT_TYPE_LOGGING, 0, 2, pkt_argv);
-				sendpkt(port, pkt, FALSE_Renamed);
+				sendpkt(port, pkt, false);
 			}
 			else
 			{
 				pkt_argv[0] = "0";
 				pkt_argv[1] = logfile;
 				setup_pkt(pkt, PKT_TYPE_LOGGING, 0, 2, pkt_argv);
-				sendpkt(port, pkt, FALSE_Renamed);
+				sendpkt(port, pkt, false);
 			}
 			return 0;
 		}
@@ -1702,14 +1700,14 @@ namespace Alravia.Data
 		public int setfilter(int port, int table_id, string filter)
 		{
 			string linebuf;
-			linebuf = new string("".ToCharArray());
+			linebuf = "";
 
 			/* Setup the SETFILTER packet */
 			pkt_argv[0] = "SETFILTER";
 			pkt_argv[1] = table_id.ToString();
 			pkt_argv[2] = filter;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status == PKT_TYPE_OK)
 			{
 				return 0;
@@ -1727,7 +1725,7 @@ namespace Alravia.Data
 			pkt_argv[0] = "LASTMODIFIED";
 			pkt_argv[1] = table_id.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			getpkt_arg(pkt, 0, buffer);
 			for (int i = 0; i < 2; i++)
 			{
@@ -1750,7 +1748,7 @@ namespace Alravia.Data
 			pkt_argv[0] = "GETROWCOUNT";
 			pkt_argv[1] = table_id.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -1767,7 +1765,7 @@ namespace Alravia.Data
 			pkt_argv[0] = "DATECREATED";
 			pkt_argv[1] = table_id.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return null;
@@ -1787,7 +1785,7 @@ namespace Alravia.Data
 			AlraviaMinLibrary.strcat(buffer, recno.ToString());
 			pkt_argv[1] = AlraviaSupportClass.ConvertToString(buffer, 0, 0, AlraviaMinLibrary.strlen(buffer));
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -1806,7 +1804,7 @@ namespace Alravia.Data
 			AlraviaMinLibrary.strcat(buffer, recno.ToString());
 			pkt_argv[1] = AlraviaSupportClass.ConvertToString(buffer, 0, 0, AlraviaMinLibrary.strlen(buffer));
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -1823,7 +1821,7 @@ namespace Alravia.Data
 			AlraviaMinLibrary.strcpy(buffer, table_id.ToString());
 			pkt_argv[1] = AlraviaSupportClass.ConvertToString(buffer, 0, 0, AlraviaMinLibrary.strlen(buffer));
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -1856,7 +1854,7 @@ namespace Alravia.Data
 			pkt_argv[2] = argc.ToString();
 			argc += 3;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, argc, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			for (i = 3; i < argc; i++)
 			{
 				pkt_argv[i] = null;
@@ -1870,7 +1868,7 @@ namespace Alravia.Data
 				}
 				else
 				{
-					memocontent = new string("".ToCharArray());
+					memocontent = "";
 				}
 				int begin = 0;
 				int _memoLen = memocontent.Length;
@@ -1886,12 +1884,12 @@ namespace Alravia.Data
 							break;
 						}
 					}
-					pkt_argv[0] = new string(str.ToString().ToCharArray());
+					pkt_argv[0] = str.ToString();
 					setup_pkt(pkt, PKT_TYPE_DATA, 0, 1, pkt_argv);
-					status = sendpkt(port, pkt, FALSE_Renamed);
+					status = sendpkt(port, pkt, false);
 				}
 				setup_pkt(pkt, PKT_TYPE_EOF, 0, 0, pkt_argv);
-				status = sendpkt(port, pkt, TRUE_Renamed);
+				status = sendpkt(port, pkt, true);
 			}
 			if (status != PKT_TYPE_OK)
 			{
@@ -1965,7 +1963,7 @@ namespace Alravia.Data
 			pkt_argv[3] = setpos_cmd;
 			pkt_argv[4] = setpos_rowsetsize.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 5, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			recno = getpkt_info(pkt);
 			if (recno < 0)
 			{
@@ -2077,7 +2075,7 @@ namespace Alravia.Data
 			pkt_argv[1] = table_id.ToString();
 			pkt_argv[2] = rule;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -2102,7 +2100,7 @@ namespace Alravia.Data
 			pkt_argv[1] = fieldname;
 			pkt_argv[2] = "";
 			setup_pkt(pkt, PKT_TYPE_ODBC_ORDERBY, 0, 3, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return -1;
@@ -2216,7 +2214,7 @@ namespace Alravia.Data
 			pkt_argv[3] = filter;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4, pkt_argv);
 			//
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 
 			recno = getpkt_info(pkt);
 			if (recno < 0)
@@ -2364,7 +2362,7 @@ namespace Alravia.Data
 			pkt_argv[2] = argc.ToString();
 			argc += 3;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, argc, pkt_argv);
-			status = sendpkt(port, pkt, TRUE_Renamed);
+			status = sendpkt(port, pkt, true);
 			for (i = 3; i < argc; i++)
 			{
 				pkt_argv[i] = null;
@@ -2378,7 +2376,7 @@ namespace Alravia.Data
 				}
 				else
 				{
-					memocontent = new string("".ToCharArray());
+					memocontent = "";
 				}
 				int begin = 0;
 				int _memoLen = memocontent.Length;
@@ -2394,12 +2392,12 @@ namespace Alravia.Data
 							break;
 						}
 					}
-					pkt_argv[0] = new string(str.ToString().ToCharArray());
+					pkt_argv[0] = str.ToString();
 					setup_pkt(pkt, PKT_TYPE_DATA, 0, 1, pkt_argv);
-					status = sendpkt(port, pkt, FALSE_Renamed);
+					status = sendpkt(port, pkt, false);
 				}
 				setup_pkt(pkt, PKT_TYPE_EOF, 0, 0, pkt_argv);
-				status = sendpkt(port, pkt, TRUE_Renamed);
+				status = sendpkt(port, pkt, true);
 			}
 			for (i = 3; i < argc; i++)
 			{
@@ -2423,7 +2421,7 @@ namespace Alravia.Data
 			/* Setup the CLOSETABLE packet */
 			pkt_argv[0] = table_id.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_CLOSETABLE, 0, 1, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status == PKT_TYPE_OK)
 			{
 				return 0;
@@ -2438,7 +2436,7 @@ namespace Alravia.Data
             pkt_argv[0] = "CLOSEDYNASET";
             pkt_argv[1] = table_id.ToString();
             setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-            int status = sendpkt(port, pkt, TRUE_Renamed);
+            int status = sendpkt(port, pkt, true);
             if (status == PKT_TYPE_OK)
             {
                 return 0;
@@ -2453,7 +2451,7 @@ namespace Alravia.Data
             pkt_argv[0] = "CLOSESNAPSHOT";
             pkt_argv[1] = table_id.ToString();
             setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-            int status = sendpkt(port, pkt, TRUE_Renamed);
+            int status = sendpkt(port, pkt, true);
             if (status == PKT_TYPE_OK)
             {
                 return 0;
@@ -2487,7 +2485,7 @@ namespace Alravia.Data
 			int _options = options;
             setup_pkt(pkt, PKT_TYPE_ODBC_OPENTABLE, _options, 2, pkt_argv);
 
-            status = sendpkt(port, pkt, TRUE_Renamed);
+            status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
                 return -1;
@@ -2550,7 +2548,7 @@ namespace Alravia.Data
 
 			setup_pkt(pkt, PKT_TYPE_ODBC_FIELDLIST, 0, 1, pkt_argv);
 
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 
 			if (status != PKT_TYPE_OK)
 			{
@@ -2669,7 +2667,7 @@ namespace Alravia.Data
 			pkt_argv[0] = "GETSECURITY";
 			pkt_argv[1] = table_id.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2697,7 +2695,7 @@ namespace Alravia.Data
 			pkt_argv[2] = options.ToString();
 			pkt_argv[3] = alias;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2740,7 +2738,7 @@ namespace Alravia.Data
 			pkt_argv[2] = options.ToString();
 			pkt_argv[3] = alias;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 4, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2773,7 +2771,7 @@ namespace Alravia.Data
 			pkt_argv[0] = "SETCURSORNAME";
 			pkt_argv[1] = name;
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2789,7 +2787,7 @@ namespace Alravia.Data
 			pkt_argv[1] = workarea.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
 			//send it.
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2804,7 +2802,7 @@ namespace Alravia.Data
 			pkt_argv[1] = workarea.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
 			//send it.
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2820,7 +2818,7 @@ namespace Alravia.Data
 			pkt_argv[1] = workarea.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
 			//send it.
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);
@@ -2836,7 +2834,7 @@ namespace Alravia.Data
 			pkt_argv[1] = workarea.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
 			//send it.
-			int status = sendpkt(port, pkt, TRUE_Renamed);
+			int status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
 			{
 				return (-1);

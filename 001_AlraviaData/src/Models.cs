@@ -76,13 +76,13 @@ namespace Alravia.Data
 			logicalValue = false;
 			numericValue = 0;
 			dateValue = DateTime.Now;
-			characterValue = new string(val.ToCharArray());
+			characterValue = val;
 			expression = null;
 			width = val.Length;
 			decimals = 0;
 			fieldptr = null;
 			value_Renamed = null;
-			name = new string(varname.ToCharArray());
+			name = varname;
 		}
 
 		public AlraviaVariable(double val) : this("", val, 10, 2)
@@ -95,13 +95,13 @@ namespace Alravia.Data
 			logicalValue = false;
 			numericValue = val;
 			dateValue = DateTime.Now;
-			characterValue = new string("".ToCharArray());
-			expression = new string("".ToCharArray());
+			characterValue = "";
+			expression = "";
 			width = w;
 			decimals = d;
 			fieldptr = null;
 			value_Renamed = null;
-			name = new string(varname.ToCharArray());
+			name = varname;
 		}
 
 		public AlraviaVariable(DateTime val) : this("", val)
@@ -118,13 +118,13 @@ namespace Alravia.Data
 			logicalValue = false;
 			numericValue = 0;
 			dateValue = val;
-			characterValue = new string("".ToCharArray());
-			expression = new string("".ToCharArray());
+			characterValue = "";
+			expression = "";
 			width = 8;
 			decimals = 0;
 			fieldptr = null;
 			value_Renamed = null;
-			name = new string(varname.ToCharArray());
+			name = varname;
 		}
 
 		public AlraviaVariable(string varname, bool val)
@@ -133,13 +133,13 @@ namespace Alravia.Data
 			logicalValue = val;
 			numericValue = 0;
 			dateValue = DateTime.Now;
-			characterValue = new string("".ToCharArray());
-			expression = new string("".ToCharArray());
+			characterValue = "";
+			expression = "";
 			width = 1;
 			decimals = 0;
 			fieldptr = null;
 			value_Renamed = null;
-			name = new string(varname.ToCharArray());
+			name = varname;
 		}
 
 		public AlraviaVariable(AlraviaVariable rv)
@@ -150,7 +150,7 @@ namespace Alravia.Data
 				return ;
 			}
 
-			name = new string(rv.name.ToCharArray());
+			name = rv.name;
 			dataType = rv.dataType;
 			logicalValue = rv.logicalValue;
 			numericValue = rv.numericValue;
@@ -171,7 +171,7 @@ namespace Alravia.Data
 			}
 			else
 			{
-				expression = new string(rv.expression.ToCharArray());
+				expression = rv.expression;
 			}
 
 			width = rv.width;
@@ -357,13 +357,13 @@ namespace Alravia.Data
 			{
 				if (characterValue.IndexOf('\'') < 0)
 				{
-					return new string(("'" + characterValue + "'").ToCharArray());
+					return "'" + characterValue + "'";
 				}
 				else if (characterValue.IndexOf('"') < 0)
 				{
-					return new string(("\"" + characterValue + "\"").ToCharArray());
+					return "\"" + characterValue + "\"";
 				}
-				return new string(("[" + characterValue + "]").ToCharArray());
+				return "[" + characterValue + "]";
 			}
 			else if (dataType == 'N')
 			{
@@ -372,11 +372,11 @@ namespace Alravia.Data
 			}
 			else if (dataType == 'D')
 			{
-				return new string(("STOD('" + dateToAnsii() + "')").ToCharArray());
+				return "STOD('" + dateToAnsii() + "')";
 			}
 			else if (dataType == 'L')
 			{
-				return new string((logicalValue ?".T.":".F.").ToCharArray());
+				return logicalValue ?".T.":".F.";
 			}
 			return null;
 		}
@@ -385,11 +385,11 @@ namespace Alravia.Data
 		{
 			if (dataType == 'C')
 			{
-				return new string(("\"" + characterValue.Replace("\"", "\"\"") + "\"").ToCharArray());
+				return "\"" + characterValue.Replace("\"", "\"\"") + "\"";
 			}
 			else if (dataType == 'C' || dataType == 'M')
 			{
-				return new string(("\"" + characterValue.Replace("\"", "\"\"") + "\"").ToCharArray());
+				return "\"" + characterValue.Replace("\"", "\"\"") + "\"";
 			}
 			else if (dataType == 'N')
 			{
@@ -398,11 +398,11 @@ namespace Alravia.Data
 			}
 			else if (dataType == 'D')
 			{
-				return new string(("cDate(\"" + dateToText(dateValue) + "\")").ToCharArray());
+				return "cDate(\"" + dateToText(dateValue) + "\")";
 			}
 			else if (dataType == 'L')
 			{
-				return new string((logicalValue ?"True":"False").ToCharArray());
+				return logicalValue ?"True":"False";
 			}
 			return null;
 		}
@@ -469,13 +469,13 @@ namespace Alravia.Data
 			{
 				if (characterValue.IndexOf('\'') < 0)
 				{
-					return new String(("'" + characterValue.Trim() + "'").ToCharArray());
+					return "'" + characterValue.Trim() + "'";
 				}
 				else if (characterValue.IndexOf('"') < 0)
 				{
-					return new String(("\"" + characterValue.Trim() + "\"").ToCharArray());
+					return "\"" + characterValue.Trim() + "\"";
 				}
-				return new String(("[" + characterValue.Trim() + "]").ToCharArray());
+				return "[" + characterValue.Trim() + "]";
 			}
 			else if (dataType == 'N')
 			{
@@ -484,11 +484,11 @@ namespace Alravia.Data
 			}
 			else if (dataType == 'D')
 			{
-				return new String(("STOD('" + dateToAnsii() + "')").ToCharArray());
+				return "STOD('" + dateToAnsii() + "')";
 			}
 			else if (dataType == 'L')
 			{
-				return new String((logicalValue ?".T.":".F.").ToCharArray());
+				return logicalValue ?".T.":".F.";
 			}
 			return null;
 		}
@@ -716,7 +716,7 @@ namespace Alravia.Data
 
 		private String characterToString()
 		{
-			return new string(characterValue.ToCharArray());
+			return characterValue;
 		}
 
 		public static String logicalToString(bool val)
@@ -757,7 +757,7 @@ namespace Alravia.Data
 			sb.Append(months[mmon - 1]);
 			sb.Append("-");
 			sb.Append(myear.ToString());
-			return new string(sb.ToString().ToCharArray());
+			return sb.ToString();
 		}
 
 		virtual public string dateToString(DateTime val)
