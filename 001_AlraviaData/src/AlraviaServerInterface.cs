@@ -1260,9 +1260,6 @@ namespace Alravia.Data
 		/// 
 		public int closeTextFile(int port, int handle)
 		{
-			string linebuf;
-
-			linebuf = "";
 			pkt_argv[0] = "CLOSETEXTFILE";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
@@ -1442,9 +1439,6 @@ namespace Alravia.Data
 		/// 
 		public int closeBinaryFile(int port, int handle)
 		{
-			string linebuf;
-
-			linebuf = "";
 			pkt_argv[0] = "CLOSEBINARYFILE";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
@@ -1624,9 +1618,6 @@ namespace Alravia.Data
 		/// 
 		public int closeField(int port, int handle)
 		{
-			string linebuf;
-
-			linebuf = "";
 			pkt_argv[0] = "CLOSEBINARYFIELD";
 			pkt_argv[1] = handle.ToString();
 			setup_pkt(pkt, PKT_TYPE_ODBC_COMMAND, 0, 2, pkt_argv);
@@ -1699,8 +1690,6 @@ namespace Alravia.Data
 
 		public int setfilter(int port, int table_id, string filter)
 		{
-			string linebuf;
-			linebuf = "";
 
 			/* Setup the SETFILTER packet */
 			pkt_argv[0] = "SETFILTER";
@@ -1976,8 +1965,7 @@ namespace Alravia.Data
 			//
 			continuation = false;
 			tmp = columnbuffer;
-			bool dirtyFlag = true;
-			while (dirtyFlag)
+			while (true)
 			{
 				if (status == PKT_TYPE_DATA || status == PKT_TYPE_DELETEDDATA)
 				{
@@ -2003,7 +1991,7 @@ namespace Alravia.Data
 						{
 							return (-1);
 						}
-						if ((i >= argc))
+						if (i >= argc)
 						{
 							break;
 						}
@@ -2228,8 +2216,7 @@ namespace Alravia.Data
 			}
 			continuation = false;
 			tmp = columnbuffer;
-			bool dirtyFlag = true;
-			while (dirtyFlag)
+			while (true)
 			{
 				if (status == PKT_TYPE_DATA || status == PKT_TYPE_DELETEDDATA)
 				{
@@ -2482,8 +2469,7 @@ namespace Alravia.Data
 			pkt_argv[0] = name;
 			pkt_argv[1] = alias;
 
-			int _options = options;
-            setup_pkt(pkt, PKT_TYPE_ODBC_OPENTABLE, _options, 2, pkt_argv);
+            setup_pkt(pkt, PKT_TYPE_ODBC_OPENTABLE, options, 2, pkt_argv);
 
             status = sendpkt(port, pkt, true);
 			if (status != PKT_TYPE_OK)
@@ -2494,17 +2480,17 @@ namespace Alravia.Data
 			/* Retrieve the Table-Id and record-count */
 			//
 			getpkt_arg(pkt, 0, buffer);
-			int _table_id = AlraviaMinLibrary.atoi(buffer);
+			int table_id = AlraviaMinLibrary.atoi(buffer);
 
 			getpkt_arg(pkt, 1, buffer);
 			reccount = AlraviaMinLibrary.atoi(buffer);
 			/* Get the fieldlist */
 
-			status = fieldlist(port, _table_id, fields);
+			status = fieldlist(port, table_id, fields);
 
 			if (status < 0)
 			{
-				close_table(port, _table_id);
+				close_table(port, table_id);
                 return (-1);
 			}
 
@@ -2514,7 +2500,7 @@ namespace Alravia.Data
 
 			fcount = field_argc;
 			fcount = checkFieldCount(fcount, fields);
-            return _table_id;
+            return table_id;
 		}
         /* This checks the last element of the passed in array and drops it when it is unused.
          */
@@ -2567,7 +2553,7 @@ namespace Alravia.Data
 			colnamebuf = new byte[80];
 			coldescbuf = new byte[80];
 			//
-			colscale = (char) 32;
+			colscale = ' ';
 			colprecision = 0;
 			colscalebuf = 0;
 			colattributes = 0;
@@ -2585,7 +2571,7 @@ namespace Alravia.Data
 				/* Decode for each field */
 				for (j = 0; argvbuf[j] != 0; j++)
 				{
-					if (argvbuf[j] == 58)
+					if (argvbuf[j] == ':')
 					{
 						tmpbuf[arg_labelpos] = 0;
 						if (arg_fieldno == 0)
@@ -2601,7 +2587,7 @@ namespace Alravia.Data
 						else if (arg_fieldno == 2)
 						{
 							//> colscale
-							colscale = (char) ((int) tmpbuf[0]);
+							colscale = (char) tmpbuf[0];
 						}
 						else if (arg_fieldno == 3)
 						{
@@ -2675,11 +2661,11 @@ namespace Alravia.Data
 			int rv;
 			getpkt_arg(pkt, 0, buffer);
 			rv = AlraviaMinLibrary.atoi(buffer);
-			priv_readonly = ((rv & 1) == 1?true:false);
-			priv_append = ((rv & 2) == 2?true:false);
-			priv_delete = ((rv & 4) == 4?true:false);
-			priv_update = ((rv & 8) == 8?true:false);
-			priv_admin = ((rv & 16) == 16?true:false);
+			priv_readonly = (rv & 1) == 1;
+			priv_append = (rv & 2) == 2;
+			priv_delete = (rv & 4) == 4;
+			priv_update = (rv & 8) == 8;
+			priv_admin = (rv & 16) == 16;
 			return 0;
 		}
 		/// <summary>
@@ -2766,7 +2752,6 @@ namespace Alravia.Data
 
 		public int setCursorName(int port, string name)
 		{
-			byte[] _buffer = new byte[80];
 			/* Setup the SETCURSORNAME packet */
 			pkt_argv[0] = "SETCURSORNAME";
 			pkt_argv[1] = name;
@@ -2857,8 +2842,7 @@ namespace Alravia.Data
 			AlraviaMinLibrary.memcpy(rstring, 0, upkt, 0, 8);
 			rstring[8] = 0;
 			//
-			int rlen = AlraviaMinLibrary.htoi(rstring);
-			return rlen;
+			return AlraviaMinLibrary.htoi(rstring);
 		}
 
 		/// <summary>
@@ -2869,8 +2853,7 @@ namespace Alravia.Data
 		/// 
 		public int getpkt_type(byte[] upkt)
 		{
-			int rlen = upkt[PKT_TYPE];
-			return rlen;
+			return upkt[PKT_TYPE];
 		}
 
 		/// <summary>
@@ -2884,8 +2867,7 @@ namespace Alravia.Data
 			byte[] rstring = new byte[9];
 			AlraviaMinLibrary.memcpy(rstring, 0, upkt, PKT_INFO, 8);
 			rstring[8] = 0;
-			int rlen = AlraviaMinLibrary.htoi(rstring);
-			return rlen;
+			return AlraviaMinLibrary.htoi(rstring);
 		}
 
 
@@ -2900,8 +2882,7 @@ namespace Alravia.Data
 			byte[] rstring = new byte[5];
 			AlraviaMinLibrary.memcpy(rstring, 0, upkt, PKT_ARGC, 4);
 			rstring[4] = 0;
-			int rlen = AlraviaMinLibrary.htoi(rstring);
-			return rlen;
+			return AlraviaMinLibrary.htoi(rstring);
 		}
 
 
@@ -2942,8 +2923,7 @@ namespace Alravia.Data
 			//Get argument length.
 			AlraviaMinLibrary.memcpy(rstring, 0, upkt, moffset, 4);
 			rstring[4] = 0;
-			int rlen = AlraviaMinLibrary.htoi(rstring);
-			return rlen;
+			return AlraviaMinLibrary.htoi(rstring);
 		}
 
 
@@ -3025,10 +3005,10 @@ namespace Alravia.Data
 			AlraviaMinLibrary.itoh(0, 8, buffer);
 			AlraviaMinLibrary.memcpy(upkt, 0, buffer, 0, 8);
 			//
-			upkt[8] = (byte) pkt_type;
+			upkt[PKT_TYPE] = (byte) pkt_type;
 			//
 			AlraviaMinLibrary.itoh(pkt_info, 8, buffer);
-			AlraviaMinLibrary.memcpy(upkt, 9, buffer, 0, 8);
+			AlraviaMinLibrary.memcpy(upkt, PKT_INFO, buffer, 0, 8);
 			//
 			AlraviaMinLibrary.itoh(pkt_argc, 4, buffer);
 			AlraviaMinLibrary.memcpy(upkt, PKT_ARGC, buffer, 0, 4);
@@ -3095,7 +3075,7 @@ namespace Alravia.Data
 			int rlen, wlen;
 			byte[] wstr = new byte[9];
 			int ulen;
-			byte[] cpkt = new byte[16385];
+			byte[] cpkt = new byte[MAX_RSI_PKTSIZE + 1];
 			ulen = AlraviaMinLibrary.strlen(upkt);
 
 
@@ -3192,7 +3172,7 @@ namespace Alravia.Data
 					if (cn > 2)
 					{
 						to[to_pos++] = (byte) REPEATBYTE;
-						to[to_pos++] = (byte) (cn);
+						to[to_pos++] = (byte) cn;
 						to[to_pos++] = cc;
 					}
 					else
@@ -3210,7 +3190,7 @@ namespace Alravia.Data
 				if (cn > 2)
 				{
 					to[to_pos++] = (byte) REPEATBYTE;
-					to[to_pos++] = (byte) (cn);
+					to[to_pos++] = (byte) cn;
 					to[to_pos++] = cc;
 				}
 				else
