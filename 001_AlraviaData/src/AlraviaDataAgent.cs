@@ -44,14 +44,10 @@ namespace Alravia.Data
 		private const int VERMAJOR = 1;
 		private const int VERMINOR = 0;
 		static byte[] tmp_byte_buffer = new byte[80];
-		private AlraviaMinLibrary lib;
-		private AlraviaMinLibrary2 lib2;
-		private const bool TRUE = true;
-		private const bool FALSE = false;
 		private const int MAX_BOUND_VARIABLES = 1024;
 		private const int LOCKMODE_NO_CHANGE = 1;
 		private const int LOCKMODE_LOCK = 2;
-		private const int OCKMODE_UNLOCK = 3;
+		private const int LOCKMODE_UNLOCK = 3;
 		private const int RECORDSET_TABLE = 0;
 		private const int RECORDSET_DYNASET = 1;
 		private const int RECORDSET_SNAPSHOT = 2;
@@ -117,8 +113,6 @@ namespace Alravia.Data
 		public AlraviaDataAgent ()
 		{
 			rsi = new AlraviaServerInterface ();
-			lib = new AlraviaMinLibrary ();
-			lib2 = new AlraviaMinLibrary2 ();
 			cachesize = 0;
 			cachestart = 0;
 			port = - 1;
@@ -162,8 +156,8 @@ namespace Alravia.Data
 		}
 		private void init_workarea ()
 		{
-			workarea = new AlraviaWorkarea[101];
-			for (int i = 0; i < 100; i ++)
+			workarea = new AlraviaWorkarea[AlraviaServerInterface.MAX_WORKAREAS + 1];
+			for (int i = 0; i < AlraviaServerInterface.MAX_WORKAREAS; i ++)
 			{
 				AlraviaWorkarea wa = new AlraviaWorkarea ();
 				workarea[i] = wa;
@@ -247,7 +241,7 @@ namespace Alravia.Data
 			position = local_host.IndexOf ("/");
 			if (position < 0)
 				return "";
-			localHost = new string (local_host.Substring (position + 1).ToCharArray ());
+			localHost = local_host.Substring (position + 1);
 			return localHost;
 		}
 		public virtual void disconnect ()
@@ -735,12 +729,12 @@ namespace Alravia.Data
 			}
 			if (matchpos >= 0)
 			{
-				boundVariables[matchpos].expression = new string (expression.ToCharArray ());
+				boundVariables[matchpos].expression = expression;
 				return ;
 			}
 			AlraviaVariable rv = boundVariables[numBoundVariables];
-			rv.name = new string (name.ToCharArray ());
-			rv.expression = new string (expression.ToCharArray ());
+			rv.name = name;
+			rv.expression = expression;
 			rv.value_Renamed = null;
 			rv.fieldptr = null;
 			numBoundVariables ++;
@@ -2000,7 +1994,7 @@ namespace Alravia.Data
 			}
 			if (number == 0)
 				return current + 1;
-			if (number < 1 || number > 100)
+			if (number < 1 || number > AlraviaServerInterface.MAX_WORKAREAS)
 			{
 				errMessage = ERR_ILLEGAL_ARG;
 				return - 1;
@@ -2016,7 +2010,7 @@ namespace Alravia.Data
 			}
 			setErr (false);
 			current = number - 1;
-			table = (string) (workarea[current].alias);
+			table = workarea[current].alias;
 			onStatusChanged ();
 			return current + 1;
 		}
@@ -2031,14 +2025,14 @@ namespace Alravia.Data
 			}
 			if (number == 0)
 				return current + 1;
-			if (number < 1 || number > 100)
+			if (number < 1 || number > AlraviaServerInterface.MAX_WORKAREAS)
 			{
 				errMessage = ERR_ILLEGAL_ARG;
 				return - 1;
 			}
 			setErr (false);
 			current = number - 1;
-			table = (string) (workarea[current].alias);
+			table = workarea[current].alias;
 			return current + 1;
 		}
 		public void setAlias (int recordSet, string alias)
@@ -2058,7 +2052,7 @@ namespace Alravia.Data
 				return - 1;
 			}
 			int matchpos = (- 1);
-			for (int i = 0; i < 100; i ++)
+			for (int i = 0; i < AlraviaServerInterface.MAX_WORKAREAS; i ++)
 			{
 				if ((workarea[i].alias.ToUpper ()).Equals(alias.ToUpper ()))
 				{
@@ -2084,7 +2078,7 @@ namespace Alravia.Data
 					return - 1;
 				}
 				current = matchpos;
-				table = (string) (workarea[current].alias);
+				table = workarea[current].alias;
 				onStatusChanged ();
 			}
 			setErr (false);
@@ -2291,7 +2285,7 @@ namespace Alravia.Data
 				reportError ();
 				return null;
 			}
-			if (fld < 1 || fld > 128)
+			if (fld < 1 || fld > AlraviaServerInterface.MAX_FIELDS)
 			{
 				reportError ();
 				return null;
@@ -2315,7 +2309,7 @@ namespace Alravia.Data
 				reportError ();
 				return ' ';
 			}
-			if (fld < 1 || fld > 128)
+			if (fld < 1 || fld > AlraviaServerInterface.MAX_FIELDS)
 			{
 				reportError ();
 				return ' ';
@@ -2339,7 +2333,7 @@ namespace Alravia.Data
 				reportError ();
 				return - 1;
 			}
-			if (fld < 1 || fld > 128)
+			if (fld < 1 || fld > AlraviaServerInterface.MAX_FIELDS)
 			{
 				reportError ();
 				return - 1;
@@ -2363,7 +2357,7 @@ namespace Alravia.Data
 				reportError ();
 				return - 1;
 			}
-			if (fld < 1 || fld > 128)
+			if (fld < 1 || fld > AlraviaServerInterface.MAX_FIELDS)
 			{
 				reportError ();
 				return - 1;
@@ -2387,7 +2381,7 @@ namespace Alravia.Data
 				reportError ();
 				return "";
 			}
-			if (fld < 1 || fld > 128)
+			if (fld < 1 || fld > AlraviaServerInterface.MAX_FIELDS)
 			{
 				reportError ();
 				return "";
@@ -2533,7 +2527,7 @@ namespace Alravia.Data
 				reportError ();
 				return ;
 			}
-			if (workarea[current].readonly_Renamed)
+			if (workarea[current].readOnly)
 			{
 				errMessage = ERR_READONLY;
 				reportError ();
@@ -2730,7 +2724,7 @@ namespace Alravia.Data
 				reportError ();
 				return ;
 			}
-			if (workarea[current].readonly_Renamed)
+			if (workarea[current].readOnly)
 			{
 				errMessage = ERR_READONLY;
 				reportError ();
@@ -3061,7 +3055,7 @@ namespace Alravia.Data
 				reportError ();
 				return ;
 			}
-			if (workarea[current].readonly_Renamed)
+			if (workarea[current].readOnly)
 			{
 				errMessage = ERR_READONLY;
 				reportError ();
@@ -3669,7 +3663,7 @@ namespace Alravia.Data
 				reportError ();
 				return ;
 			}
-			for (int i = 0; i < 100; i ++)
+			for (int i = 0; i < AlraviaServerInterface.MAX_WORKAREAS; i ++)
 			{
 				if (workarea[i].alias.Length != 0)
 				{
@@ -4023,7 +4017,7 @@ namespace Alravia.Data
 		{
 			if (rv.dataType == 'N')
 			{
-				rv.logicalValue = (rv.numericValue == 0) ? ! TRUE : ! FALSE;
+				rv.logicalValue = rv.numericValue != 0;
 				return rv.logicalValue;
 			}
 			if (rv.dataType == 'L')
@@ -4037,10 +4031,10 @@ namespace Alravia.Data
 			}
 			if (rv.dataType == 'D')
 			{
-				rv.logicalValue = ! TRUE;
+				rv.logicalValue = false;
 				return rv.logicalValue;
 			}
-			rv.logicalValue = ! TRUE;
+			rv.logicalValue = false;
 			return rv.logicalValue;
 		}
 		private void autobindFields (int wka)
@@ -4088,14 +4082,14 @@ namespace Alravia.Data
 				if (expression == null)
 					boundVariables[matchpos].expression = boundVariables[matchpos].name;
 				else
-					boundVariables[matchpos].expression = new string (expression.ToCharArray ());
+					boundVariables[matchpos].expression = expression;
 				return matchpos;
 			}
-			boundVariables[numBoundVariables].name = new string (name.ToCharArray ());
+			boundVariables[numBoundVariables].name = name;
 			if (expression == null)
 				boundVariables[numBoundVariables].expression = boundVariables[numBoundVariables].name;
 			else
-				boundVariables[numBoundVariables].expression = new string (expression.ToCharArray ());
+				boundVariables[numBoundVariables].expression = expression;
 			boundVariables[numBoundVariables].value_Renamed = fieldptr.value_Renamed;
 			boundVariables[numBoundVariables].fieldptr = fieldptr;
 			boundVariables[numBoundVariables].width = fieldptr.length;
@@ -4213,7 +4207,7 @@ namespace Alravia.Data
 			for (i = 0; i < workarea[current].fcount + 1; i ++)
 				fields[i] = new AlraviaField ();
 			copyfields (fields, workarea[current].fields, (int) (workarea[current].fcount));
-			byte[][] mbuffer = new byte[129][];
+			byte[][] mbuffer = new byte[AlraviaServerInterface.MAX_FIELDS + 1][];
 			for (i = 0; i < workarea[current].fcount; i ++)
 			{
 				if (workarea[current].fields[i].type == 'M')
@@ -4242,7 +4236,7 @@ namespace Alravia.Data
 		private bool unlockOptimistic ()
 		{
 			if (workarea[current].exclusive)
-				return TRUE;
+				return true;
 			onTransmit ();
 			int rt = rsi.execute (port, "UNLOCKR");
 			onIdle ();
@@ -4359,8 +4353,8 @@ namespace Alravia.Data
 				openFlags = openFlags | 2;
 			if (gateway)
 				openFlags = openFlags | 4;
-			AlraviaField[] fields = new AlraviaField[129];
-			for (rpos = 0; rpos < 128; rpos ++)
+			AlraviaField[] fields = new AlraviaField[AlraviaServerInterface.MAX_FIELDS + 1];
+			for (rpos = 0; rpos < AlraviaServerInterface.MAX_FIELDS; rpos ++)
 			{
 				AlraviaField obj = new AlraviaField ();
 				fields[rpos] = obj;
@@ -4408,7 +4402,7 @@ namespace Alravia.Data
 			workarea[rt].reccount = reccount;
 			workarea[rt].recsize = recsize;
 			workarea[rt].fcount = nfields;
-			workarea[rt].readonly_Renamed = readOnly ? TRUE : isReadonly;
+			workarea[rt].readOnly = readOnly || isReadonly;
 			workarea[rt].exclusive = exclusive;
 			workarea[rt].forwardonly = forwardOnly;
 			workarea[rt].candelete = delete;
@@ -4416,9 +4410,9 @@ namespace Alravia.Data
 			workarea[rt].canappend = append;
 			workarea[rt].canadmin = admin;
 			if (alias.Length == 0)
-				workarea[rt].alias = (string) (new String (tablealias.ToCharArray ()));
+				workarea[rt].alias = tablealias;
 			else
-				workarea[rt].alias = (string) (new String (alias.ToCharArray ()));
+				workarea[rt].alias = alias;
 			rpos = workarea[rt].alias.IndexOf ('.');
 			if (rpos >= 0)
 				workarea[rt].alias = workarea[rt].alias.Substring (0, rpos);
@@ -4479,8 +4473,8 @@ namespace Alravia.Data
 				openFlags = openFlags | 2;
 			if (gateway)
 				openFlags = openFlags | 4;
-			AlraviaField[] fields = new AlraviaField[129];
-			for (rpos = 0; rpos < 128; rpos ++)
+			AlraviaField[] fields = new AlraviaField[AlraviaServerInterface.MAX_FIELDS + 1];
+			for (rpos = 0; rpos < AlraviaServerInterface.MAX_FIELDS; rpos ++)
 			{
 				AlraviaField obj = new AlraviaField ();
 				fields[rpos] = obj;
@@ -4528,7 +4522,7 @@ namespace Alravia.Data
 			workarea[rt].reccount = reccount;
 			workarea[rt].recsize = recsize;
 			workarea[rt].fcount = nfields;
-			workarea[rt].readonly_Renamed = readOnly ? TRUE : isReadonly;
+			workarea[rt].readOnly = readOnly || isReadonly;
 			workarea[rt].exclusive = exclusive;
 			workarea[rt].forwardonly = forwardOnly;
 			workarea[rt].candelete = delete;
@@ -4536,9 +4530,9 @@ namespace Alravia.Data
 			workarea[rt].canappend = append;
 			workarea[rt].canadmin = admin;
 			if (alias.Length == 0)
-				workarea[rt].alias = (string) (new String (rsi.basetablename.ToCharArray ()));
+				workarea[rt].alias = rsi.basetablename;
 			else
-				workarea[rt].alias = (string) (new String (alias.ToCharArray ()));
+				workarea[rt].alias = alias;
 			rpos = workarea[rt].alias.IndexOf ('.');
 			if (rpos >= 0)
 				workarea[rt].alias = workarea[rt].alias.Substring (0, rpos);
@@ -4599,8 +4593,8 @@ namespace Alravia.Data
 				openFlags = openFlags | 2;
 			if (gateway)
 				openFlags = openFlags | 4;
-			AlraviaField[] fields = new AlraviaField[129];
-			for (rpos = 0; rpos < 128; rpos ++)
+			AlraviaField[] fields = new AlraviaField[AlraviaServerInterface.MAX_FIELDS + 1];
+			for (rpos = 0; rpos < AlraviaServerInterface.MAX_FIELDS; rpos ++)
 			{
 				AlraviaField objdef = new AlraviaField ();
 				fields[rpos] = objdef;
@@ -4648,7 +4642,7 @@ namespace Alravia.Data
 			workarea[rt].reccount = reccount;
 			workarea[rt].recsize = recsize;
 			workarea[rt].fcount = nfields;
-			workarea[rt].readonly_Renamed = readOnly ? TRUE : isReadonly;
+			workarea[rt].readOnly = readOnly || isReadonly;
 			workarea[rt].exclusive = true;
 			workarea[rt].forwardonly = forwardOnly;
 			workarea[rt].candelete = delete;
@@ -4656,9 +4650,9 @@ namespace Alravia.Data
 			workarea[rt].canappend = append;
 			workarea[rt].canadmin = admin;
 			if (alias.Length == 0)
-				workarea[rt].alias = (string) (new String (rsi.basetablename.ToCharArray ()));
+				workarea[rt].alias = rsi.basetablename;
 			else
-				workarea[rt].alias = (string) (new String (alias.ToCharArray ()));
+				workarea[rt].alias = alias;
 			rpos = workarea[rt].alias.IndexOf ('.');
 			if (rpos >= 0)
 				workarea[rt].alias = workarea[rt].alias.Substring (0, rpos);
@@ -4945,7 +4939,7 @@ namespace Alravia.Data
 					else
 						buffer[0] = (byte) 'F';
 					buflen = 1;
-					boundVariables[boundfieldpos].logicalValue = buffer[0] == 'T' ? ! FALSE : FALSE;
+					boundVariables[boundfieldpos].logicalValue = buffer[0] == 'T';
 					break;
 
 				case 'M': 
@@ -4971,7 +4965,7 @@ namespace Alravia.Data
 			}
 			fieldptr.value_Renamed[buflen] = (byte) 0;
 			boundVariables[boundfieldpos].value_Renamed = fieldptr.value_Renamed;
-			workarea[current].dirty = ! FALSE;
+			workarea[current].dirty = true;
 			setErr (false);
 			return boundVariables[boundfieldpos];
 		}
@@ -4998,7 +4992,7 @@ namespace Alravia.Data
 			fieldptr.value_Renamed[AlraviaMinLibrary.strlen (buffer)] = 0;
 			boundVariables[boundfieldpos].value_Renamed = fieldptr.value_Renamed;
 			this.convertValueToVariable (boundVariables[boundfieldpos]);
-			workarea[current].dirty = ! FALSE;
+			workarea[current].dirty = true;
 			setErr (false);
 		}
 		public void setValue (long newValue)
@@ -5038,7 +5032,7 @@ namespace Alravia.Data
 			fieldptr.value_Renamed[buflen] = 0;
 			boundVariables[boundfieldpos].value_Renamed = fieldptr.value_Renamed;
 			this.convertValueToVariable (boundVariables[boundfieldpos]);
-			workarea[current].dirty = ! FALSE;
+			workarea[current].dirty = true;
 			setErr (false);
 		}
 		public void setValue (bool newValue)
@@ -5069,7 +5063,7 @@ namespace Alravia.Data
 			fieldptr.value_Renamed[buflen] = 0;
 			boundVariables[boundfieldpos].value_Renamed = fieldptr.value_Renamed;
 			this.convertValueToVariable (boundVariables[boundfieldpos]);
-			workarea[current].dirty = ! FALSE;
+			workarea[current].dirty = true;
 			setErr (false);
 		}
 		public string getTable ()
@@ -5553,7 +5547,7 @@ namespace Alravia.Data
 			setErr (boundfieldpos < 0);
 			if (! err)
 				return this.convertVariableToLogical (boundVariables[boundfieldpos]);
-			return FALSE;
+			return false;
 		}
 		public void setFieldValue (string name, AlraviaVariable newValue)
 		{
@@ -5974,7 +5968,7 @@ namespace Alravia.Data
 			setErr (boundfieldpos < 0);
 			if (! err)
 				return this.convertVariableToLogical (rv);
-			return FALSE;
+			return false;
 		}
 		public void setColumnValue (int fldno, AlraviaVariable newValue)
 		{
@@ -6219,12 +6213,12 @@ namespace Alravia.Data
 					c = ' ';
 				sb.Append (c);
 			}
-			return new string (sb.ToString().ToCharArray());
+			return sb.ToString();
 			
 		}
 		public bool getReadonly ()
 		{
-			return workarea[current].readonly_Renamed;
+			return workarea[current].readOnly;
 		}
 		public bool getNomatch ()
 		{
@@ -6296,7 +6290,7 @@ namespace Alravia.Data
 		}
 		public bool getUpdatable ()
 		{
-			return !(workarea[current].readonly_Renamed) && workarea[current].canupdate;
+			return !(workarea[current].readOnly) && workarea[current].canupdate;
 		}
 		public DateTime getDateCreated ()
 		{
@@ -6437,7 +6431,7 @@ namespace Alravia.Data
 				this.compactVector (this.dataBoundVariable, "dataBoundVariable");
 				this.compactVector (this.dataBoundVariableTarget, "dataBoundVariableTarget");
 			}
-			for (u = 0; u < 100; u ++)
+			for (u = 0; u < AlraviaServerInterface.MAX_WORKAREAS; u ++)
 			{
 				if (workarea[u].alias.Length != 0)
 				{
@@ -6460,7 +6454,7 @@ namespace Alravia.Data
 					}
 				}
 			}
-			for (u = 0; u < 100; u ++)
+			for (u = 0; u < AlraviaServerInterface.MAX_WORKAREAS; u ++)
 			{
 				if (workarea[u].alias.Length != 0)
 				{
@@ -6516,7 +6510,7 @@ namespace Alravia.Data
 			int j;
 			int tw = (- 1);
 			setErr (true);
-			for (j = 0; j < 100; j ++)
+			for (j = 0; j < AlraviaServerInterface.MAX_WORKAREAS; j ++)
 			{
 				if ((workarea[j].alias.ToUpper ()).Equals(table.ToUpper ()))
 				{
@@ -6568,7 +6562,7 @@ namespace Alravia.Data
 			int i;
 			int matchpos = (- 1);
 			setErr (true);
-			for (i = 0; i < 100; i ++)
+			for (i = 0; i < AlraviaServerInterface.MAX_WORKAREAS; i ++)
 			{
 				if ((workarea[i].alias.ToUpper ()).Equals(table.ToUpper ()))
 				{
@@ -6589,7 +6583,7 @@ namespace Alravia.Data
 			int savedcurrent = current;
 			string savedtable = this.table;
 			current = matchpos;
-			this.table = (string) (workarea[current].alias);
+			this.table = workarea[current].alias;
 			if (workarea[current].autorefresh)
 				component.getComponentObjectInterface().update (this.getFieldValue (field));
 			current = savedcurrent;
@@ -6623,7 +6617,7 @@ namespace Alravia.Data
 			int i;
 			int matchpos = (- 1);
 			setErr (true);
-			for (i = 0; i < 100; i ++)
+			for (i = 0; i < AlraviaServerInterface.MAX_WORKAREAS; i ++)
 			{
 				if ((workarea[i].alias.ToUpper ()).Equals(recordSetName.ToUpper ()))
 				{
@@ -6650,7 +6644,7 @@ namespace Alravia.Data
 			int savedcurrent = current;
 			string savedtable = table;
 			current = matchpos;
-			table = (string) (workarea[current].alias);
+			table = workarea[current].alias;
 			if (workarea[current].autorefresh)
 				component.getComponentObjectInterface().update (this.getColumnValue (column));
 			current = savedcurrent;
@@ -6716,7 +6710,7 @@ namespace Alravia.Data
 			int matchpos = (- 1);
 			table = table.Trim ();
 			setErr (true);
-			for (j = 0; j < 100; j ++)
+			for (j = 0; j < AlraviaServerInterface.MAX_WORKAREAS; j ++)
 			{
 				if ((workarea[j].alias.ToUpper ()).Equals(table.ToUpper ()))
 				{
@@ -6739,7 +6733,7 @@ namespace Alravia.Data
 			int savedcurrent = current;
 			string savedtable = table;
 			current = matchpos;
-			table = (string) (workarea[current].alias);
+			table = workarea[current].alias;
 			current = savedcurrent;
 			table = savedtable;
 			return 0;
@@ -6755,7 +6749,7 @@ namespace Alravia.Data
 			int savedcurrent = current;
 			string savedtable = table;
 			current = wka;
-			table = (string) (workarea[current].alias);
+			table = workarea[current].alias;
 			current = savedcurrent;
 			table = savedtable;
 			return 0;
@@ -6766,7 +6760,7 @@ namespace Alravia.Data
 			int matchpos = (- 1);
 			table = table.Trim ();
 			setErr (true);
-			for (i = 0; i < 100; i ++)
+			for (i = 0; i < AlraviaServerInterface.MAX_WORKAREAS; i ++)
 			{
 				if ((workarea[i].alias.ToUpper ()).Equals(table.ToUpper ()))
 				{

@@ -16,25 +16,25 @@ namespace Alravia.Data {
             // Resets the base field definition before the slot arrays are rebuilt.
             base.init();
 
-            // Each of the 128 slots gets its own instance, so no slot is null after init, and
+            // Each of the MAX_FIELDS slots gets its own instance, so no slot is null after init, and
             // calling init again discards every earlier entry.
-            dictionary = new AlraviaDictionaryInfoDef[128];
-            for (int i = 0; i<128; i++) {
+            dictionary = new AlraviaDictionaryInfoDef[AlraviaServerInterface.MAX_FIELDS];
+            for (int i = 0; i<AlraviaServerInterface.MAX_FIELDS; i++) {
                 dictionary[i] = new AlraviaDictionaryInfoDef();
             }
 
-            protection = new AlraviaProtectionInfoDef[128];
-            for (int i = 0; i < 128; i++) {
+            protection = new AlraviaProtectionInfoDef[AlraviaServerInterface.MAX_FIELDS];
+            for (int i = 0; i < AlraviaServerInterface.MAX_FIELDS; i++) {
                 protection[i] = new AlraviaProtectionInfoDef();
             }
 
-            index = new bool[128];
-            for (int i = 0; i < 128; i++) {
+            index = new bool[AlraviaServerInterface.MAX_FIELDS];
+            for (int i = 0; i < AlraviaServerInterface.MAX_FIELDS; i++) {
                 index[i] = false;
             }
             
-            indexKey = new string[128];
-            for (int i = 0; i < 128; i++) {
+            indexKey = new string[AlraviaServerInterface.MAX_FIELDS];
+            for (int i = 0; i < AlraviaServerInterface.MAX_FIELDS; i++) {
                 // Keys start as empty strings, not null.
                 indexKey[i] = "";
             }

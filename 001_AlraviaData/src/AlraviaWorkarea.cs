@@ -30,7 +30,7 @@ namespace Alravia.Data
 		public System.String alias;
 		public bool wasupdated;
 		public bool gateway;
-		public bool readonly_Renamed;
+		public bool readOnly;
 		public bool exclusive;
 		public bool canappend;
 		public bool candelete;
@@ -111,7 +111,7 @@ namespace Alravia.Data
 			cancel = false;
 			recno = 0;
 			alias = "";
-			readonly_Renamed = false;
+			readOnly = false;
 			filter = "";
 			reccount = 0;
 			fcount = 0;

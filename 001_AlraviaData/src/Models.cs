@@ -162,7 +162,7 @@ namespace Alravia.Data
 			}
 			else
 			{
-				characterValue = new string (rv.characterValue.ToCharArray());
+				characterValue = rv.characterValue;
 			}
 
 			if (rv.expression == null)
