@@ -4147,7 +4147,7 @@ namespace Alravia.Data
 		private int readCurrentRecord ( bool applylock, bool applyrefresh)
 		{
 			int rt;
-			bool lok;
+			bool locked;
 			bool autorefreshFlag = workarea[current].autorefresh;
 			setErr (true);
 			if (port < 0)
@@ -4178,8 +4178,8 @@ namespace Alravia.Data
 			workarea[current].autorefresh = autorefreshFlag;
 			if (workarea[current].autolock && applylock != false)
 			{
-				lok = this.lock_record ();
-				setErr (! lok);
+				locked = this.lock_record ();
+				setErr (! locked);
 				if (err)
 				{
 					errMessage = "Couldn't lock() record, Reason - " + this.message ();
@@ -4865,63 +4865,63 @@ namespace Alravia.Data
 					{
 						newValue = normalizeDate ("0" + newValue);
 					}
-					byte[] dartbuf = new byte[80];
-					AlraviaMinLibrary.memcpy (dartbuf, newValue, newValue.Length);
-					dartbuf[newValue.Length] = 0;
+					byte[] datebuf = new byte[80];
+					AlraviaMinLibrary.memcpy (datebuf, newValue, newValue.Length);
+					datebuf[newValue.Length] = 0;
 					buflen = 8;
-					if ((lastpos = AlraviaMinLibrary.memchr (dartbuf, '/')) >= 0)
+					if ((lastpos = AlraviaMinLibrary.memchr (datebuf, '/')) >= 0)
 					{
 						if (lastpos == 1)
 						{
 							buffer[4] = (byte) '0';
-							AlraviaMinLibrary.memcpy (buffer, 5, dartbuf, 0, 1);
+							AlraviaMinLibrary.memcpy (buffer, 5, datebuf, 0, 1);
 						}
 						else if (lastpos == 2)
-							AlraviaMinLibrary.memcpy (buffer, 4, dartbuf, 0, 2);
+							AlraviaMinLibrary.memcpy (buffer, 4, datebuf, 0, 2);
 						else
 							return null;
 						lastpos ++;
-						if (dartbuf[lastpos + 1] == '/')
+						if (datebuf[lastpos + 1] == '/')
 						{
 							buffer[6] = (byte) '0';
-							AlraviaMinLibrary.memcpy (buffer, 7, dartbuf, lastpos, 1);
+							AlraviaMinLibrary.memcpy (buffer, 7, datebuf, lastpos, 1);
 							lastpos ++;
 						}
-						else if (dartbuf[lastpos + 2] == '/')
+						else if (datebuf[lastpos + 2] == '/')
 						{
-							AlraviaMinLibrary.memcpy (buffer, 6, dartbuf, lastpos, 2);
+							AlraviaMinLibrary.memcpy (buffer, 6, datebuf, lastpos, 2);
 							lastpos += 2;
 						}
 						else
 							return null;
 						lastpos ++;
-						if (AlraviaMinLibrary.strlen (dartbuf, lastpos) < 4)
+						if (AlraviaMinLibrary.strlen (datebuf, lastpos) < 4)
 						{
 							AlraviaMinLibrary.memcpy (buffer, 0, "19", 0, 2);
-							AlraviaMinLibrary.memcpy (buffer, 2, dartbuf, lastpos, 2);
+							AlraviaMinLibrary.memcpy (buffer, 2, datebuf, lastpos, 2);
 						}
 						else
 						{
-							AlraviaMinLibrary.memcpy (buffer, 0, dartbuf, lastpos, 4);
+							AlraviaMinLibrary.memcpy (buffer, 0, datebuf, lastpos, 4);
 						}
 						buffer[8] = 0;
 					}
-					else if ((lastpos = AlraviaMinLibrary.memchr (dartbuf, '-')) >= 0)
+					else if ((lastpos = AlraviaMinLibrary.memchr (datebuf, '-')) >= 0)
 					{
-						if (AlraviaMinLibrary.strlen (dartbuf) != 10)
+						if (AlraviaMinLibrary.strlen (datebuf) != 10)
 							return null;
-						if (dartbuf[4] != '-')
+						if (datebuf[4] != '-')
 							return null;
-						if (dartbuf[7] != '-')
+						if (datebuf[7] != '-')
 							return null;
-						AlraviaMinLibrary.memcpy (buffer, 6, dartbuf, 8, 2);
-						AlraviaMinLibrary.memcpy (buffer, 4, dartbuf, 5, 2);
-						AlraviaMinLibrary.memcpy (buffer, 0, dartbuf, 0, 4);
+						AlraviaMinLibrary.memcpy (buffer, 6, datebuf, 8, 2);
+						AlraviaMinLibrary.memcpy (buffer, 4, datebuf, 5, 2);
+						AlraviaMinLibrary.memcpy (buffer, 0, datebuf, 0, 4);
 						buffer[8] = 0;
 					}
 					else
 					{
-						AlraviaMinLibrary.memcpy (buffer, 0, dartbuf, 0, AlraviaMinLibrary.strlen (dartbuf));
+						AlraviaMinLibrary.memcpy (buffer, 0, datebuf, 0, AlraviaMinLibrary.strlen (datebuf));
 						buffer[8] = 0;
 					}
 					boundVariables[boundfieldpos].dateValue = stod (buffer);

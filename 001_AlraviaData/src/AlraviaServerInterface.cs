@@ -2046,7 +2046,6 @@ namespace Alravia.Data
 					return (-1);
 				}
 			}
-			return (-1);
 		}
 
 
@@ -2296,7 +2295,6 @@ namespace Alravia.Data
 					}
 				}
 			}
-			return (-1);
 		}
 
 		public int find_first(int port, int table_id, AlraviaField[] fields, string filter)

@@ -104,7 +104,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 		// Reads the error state of the connection's server object, so the connection must be set.
 		get 
         { 
-            return m_connection.uas.getErr(); 
+            return m_connection.server.getErr(); 
         }
 	}
     
@@ -113,7 +113,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	{
 		get 
         { 
-            return m_connection.uas.getErrMessage(); 
+            return m_connection.server.getErrMessage(); 
         }
 	}
 
@@ -143,7 +143,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	{
 		get 
         { 
-            return m_connection.uas; 
+            return m_connection.server; 
         }
 	}
 
@@ -269,11 +269,11 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         {
             // Every other statement is treated as a query that opens a recordset. A null recordset
             // means the server refused it, and the server's message is included in the exception.
-            AlraviaRecordset rs = m_connection.uas.openRecordSet(m_preparedcmdtext); 
+            AlraviaRecordset rs = m_connection.server.openRecordSet(m_preparedcmdtext); 
             if (rs == null)
             {
                 closeConnection();
-                throw new System.InvalidOperationException("[AlraviaCommand.ExecuteReader] Failed to open Recordset:\r\n" + m_preparedcmdtext + " [Server error - " + m_connection.uas.getErrMessage() + "]");
+                throw new System.InvalidOperationException("[AlraviaCommand.ExecuteReader] Failed to open Recordset:\r\n" + m_preparedcmdtext + " [Server error - " + m_connection.server.getErrMessage() + "]");
             }
             reader = new AlraviaDataReader(rs, m_connection);
         }
@@ -300,13 +300,13 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         {
             Prepare();
         }
-        int ans = m_connection.uas.SQLexecute(m_preparedcmdtext);
+        int ans = m_connection.server.SQLexecute(m_preparedcmdtext);
 		if (ans < 0)
 		{
             closeConnection();
-            throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.uas.getErrMessage() + "]");
+            throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.server.getErrMessage() + "]");
         }
-		affected = m_connection.uas.sqlcnt();
+		affected = m_connection.server.sqlcnt();
         return affected;
     }
 
@@ -323,23 +323,23 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         // removed, and the rest runs as a native command rather than as SQL.
         if (sql.StartsWith("ALRAVIA "))
         {
-            m_connection.uas.execute(m_preparedcmdtext.Substring(8));
+            m_connection.server.execute(m_preparedcmdtext.Substring(8));
         }
         else if (sql.StartsWith("EXECUTE IMMEDIATE "))
         {
-            m_connection.uas.execute(m_preparedcmdtext.Substring(18));
+            m_connection.server.execute(m_preparedcmdtext.Substring(18));
         }
         else
         {
-            m_connection.uas.SQLexecute(m_preparedcmdtext);
+            m_connection.server.SQLexecute(m_preparedcmdtext);
         }
 		// Failure is detected through the server error flag rather than through a return value.
-		if (m_connection.uas.getErr())
+		if (m_connection.server.getErr())
 		{
 			closeConnection();
-			throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.uas.getErrMessage() + "]");
+			throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.server.getErrMessage() + "]");
 		}
-		affected = m_connection.uas.sqlcnt();
+		affected = m_connection.server.sqlcnt();
 		// Closes the connection only if this call opened it.
 		closeConnection();
 		return affected;
@@ -397,8 +397,8 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public bool Execute(string cmd)
 	{
 		openConnection();
-		m_connection.uas.execute(cmd);
-		bool ans = m_connection.uas.getErr();
+		m_connection.server.execute(cmd);
+		bool ans = m_connection.server.getErr();
 		closeConnection();
 		return ans;
 	}
@@ -412,7 +412,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public object EvaluateObject(string cmd)
 	{
 		openConnection();
-		object ans = m_connection.uas.evaluateObject(cmd);
+		object ans = m_connection.server.evaluateObject(cmd);
 		closeConnection();
 		return ans;
 	}
@@ -420,7 +420,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public string EvaluateString(string cmd)
 	{
 		openConnection();
-		string ans = m_connection.uas.evaluateString(cmd);
+		string ans = m_connection.server.evaluateString(cmd);
 		closeConnection();
 		return ans;
 	}
@@ -428,7 +428,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public double EvaluateDouble(string cmd)
 	{
 		openConnection();
-		double ans = m_connection.uas.evaluateDouble(cmd);
+		double ans = m_connection.server.evaluateDouble(cmd);
 		closeConnection();
 		return ans;
 	}
@@ -436,7 +436,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public int EvaluateInt(string cmd)
 	{
 		openConnection();
-		int ans = m_connection.uas.evaluateInt(cmd);
+		int ans = m_connection.server.evaluateInt(cmd);
 		closeConnection();
 		return ans;
 	}
@@ -444,7 +444,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public bool EvaluateBoolean(string cmd)
 	{
 		openConnection();
-		bool ans = m_connection.uas.evaluateBoolean(cmd);
+		bool ans = m_connection.server.evaluateBoolean(cmd);
 		closeConnection();
 		return ans;
 	}
@@ -452,7 +452,7 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 	public DateTime EvaluateDate(string cmd)
 	{
 		openConnection();
-		DateTime ans = m_connection.uas.evaluateDate(cmd);
+		DateTime ans = m_connection.server.evaluateDate(cmd);
 		closeConnection();
 		return ans;
 	}

@@ -455,18 +455,18 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
             if (m_SelectCommand == m_DataAdapter.SelectCommand && m_DataTable != null) return;
             if (m_DataAdapter.SelectCommand == null) return;
             m_DataAdapter.openConnection();
-            m_DataTable = GetSchemaTable(m_DataAdapter.Connection.uas, m_DataAdapter.SelectCommand.CommandText);
+            m_DataTable = GetSchemaTable(m_DataAdapter.Connection.server, m_DataAdapter.SelectCommand.CommandText);
             m_DataAdapter.closeConnection();
     }
 
     /// <summary>Get the schema table for a specified AlraviaDatabase connection</summary>
-    /// <param name="uas">The AlraviaCommand Server into which to 'reach in'. Basically,
+    /// <param name="server">The AlraviaCommand Server into which to 'reach in'. Basically,
     /// we get the underlying AlraviaRecordset from a open AlraviaRecordset and check 
     /// dictionary information.</param>
     /// <param name="selectCommand">A valid select query to be checked for</param>
     /// <returns>A generated table containing the database schema information, or null
     /// if the query failed</returns>
-    public System.Data.DataTable GetSchemaTable(AlraviaDatabase uas, string selectCommand)
+    public System.Data.DataTable GetSchemaTable(AlraviaDatabase server, string selectCommand)
     {
         // Everything from the first "WHERE", or else the first "ORDER BY", onwards is cut off, and
         // a condition that is always false is appended, so the server returns column information
@@ -475,7 +475,7 @@ public class AlraviaCommandBuilder : System.ComponentModel.Component
         int n = selectCommand.ToUpper().IndexOf("WHERE");
         if (n < 0) n = selectCommand.ToUpper().IndexOf("ORDER BY");
         string x = (n > 0) ? selectCommand.Substring(0, n) : selectCommand;
-        AlraviaRecordset rs = uas.openRecordSet(x + " where 0!=0");
+        AlraviaRecordset rs = server.openRecordSet(x + " where 0!=0");
         // Returns null when the server rejects the query.
         if (rs == null)
         {

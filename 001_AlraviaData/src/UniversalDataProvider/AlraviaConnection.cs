@@ -13,25 +13,25 @@ namespace Alravia.Data.UniversalDataProvider
 	{
 		public AlraviaConnection()
 		{
-			uas = new AlraviaDatabase();
+			server = new AlraviaDatabase();
 			m_ConnectionString = "";
 		}
 
 		public AlraviaConnection(string connectionString)
 		{
-			uas = new AlraviaDatabase();
+			server = new AlraviaDatabase();
 			m_ConnectionString = connectionString;
 		}
 
-		public AlraviaConnection(AlraviaDatabase uas)
+		public AlraviaConnection(AlraviaDatabase server)
 		{
-			this.uas = uas;
+			this.server = server;
 			m_ConnectionString = "";
 		}
 
-		public AlraviaConnection(AlraviaDatabase uas, string connectionString)
+		public AlraviaConnection(AlraviaDatabase server, string connectionString)
 		{
-			this.uas = uas;
+			this.server = server;
 			m_ConnectionString = connectionString;
 		}
 
@@ -39,7 +39,7 @@ namespace Alravia.Data.UniversalDataProvider
 		{
 			get
 			{
-				return uas;
+				return server;
 			}
 		}
         
@@ -59,7 +59,7 @@ namespace Alravia.Data.UniversalDataProvider
 		{
 			get 
 			{
-				return uas.getConnectErrorMessage();
+				return server.getConnectErrorMessage();
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace Alravia.Data.UniversalDataProvider
 		{
 			get 
 			{
-				return uas.getErrMessage();
+				return server.getErrMessage();
 			}
 		}
 
@@ -75,7 +75,7 @@ namespace Alravia.Data.UniversalDataProvider
 		{
 			get 
 			{
-				return uas.getErr();
+				return server.getErr();
 			}
 		}
 		
@@ -124,9 +124,9 @@ namespace Alravia.Data.UniversalDataProvider
 		public void Open(string cs)
 		{
 			// An existing session is dropped first, so reopening always starts a fresh connection.
-			if (uas.getConnected())
+			if (server.getConnected())
 			{
-				uas.disconnect();
+				server.disconnect();
 			}
 
 			m_state = ConnectionState.Closed;
@@ -166,13 +166,13 @@ namespace Alravia.Data.UniversalDataProvider
 				setLogging(m_logging,m_logfile);
 			}
 			
-			uas.setEncryption(m_encryption);
+			server.setEncryption(m_encryption);
 			
 			m_state = ConnectionState.Connecting;
 			// Directory and database are joined with no separator, e.g. "/data/" + "sales" gives
 			// "/data/sales"; any separator must be in the directory value.
-			uas.connect(m_servername, m_username, m_password, m_directory + m_database, m_pool);
-			if (uas.getConnected()) 
+			server.connect(m_servername, m_username, m_password, m_directory + m_database, m_pool);
+			if (server.getConnected()) 
 			{
 				// Gateway, path and config run only after a successful connect, and in that order,
 				// so the config script sees the path already set.
@@ -182,11 +182,11 @@ namespace Alravia.Data.UniversalDataProvider
 				}
 				if (m_path.Length > 0)
 				{
-					uas.execute("set path to "+m_path);
+					server.execute("set path to "+m_path);
 				}
 				if (m_config.Length > 0)
 				{
-					uas.execute("do " + m_config);
+					server.execute("do " + m_config);
 				}
 				m_state = ConnectionState.Open;
 			}
@@ -200,7 +200,7 @@ namespace Alravia.Data.UniversalDataProvider
 
 		public void connectGateway(string gateway)
 		{
-			((AlraviaKaleidoscope)uas.getKaleidoscope()).connectGateway(gateway);
+			((AlraviaKaleidoscope)server.getKaleidoscope()).connectGateway(gateway);
 		}
 
 		public void setLogging(bool newValue,string logfile)
@@ -209,9 +209,9 @@ namespace Alravia.Data.UniversalDataProvider
 			m_logfile = logfile;
 			if (m_logfile != null && m_logfile.Length > 0)
 			{
-				((AlraviaKaleidoscope)uas.getKaleidoscope()).setLogfile(m_logfile);
+				((AlraviaKaleidoscope)server.getKaleidoscope()).setLogfile(m_logfile);
 			}
-			((AlraviaKaleidoscope)uas.getKaleidoscope()).setClientLogging(m_logging,m_logfile);
+			((AlraviaKaleidoscope)server.getKaleidoscope()).setClientLogging(m_logging,m_logfile);
 		}
 
 		public void logMessage(string msgident, string msgtext)
@@ -219,7 +219,7 @@ namespace Alravia.Data.UniversalDataProvider
 			if (m_logging == false)
 			{	return ;}
 
-			((AlraviaKaleidoscope)uas.getKaleidoscope()).logMessage(msgident, msgtext);
+			((AlraviaKaleidoscope)server.getKaleidoscope()).logMessage(msgident, msgtext);
 		}
 
 		/// <summary>
@@ -318,10 +318,10 @@ namespace Alravia.Data.UniversalDataProvider
 		{
 			// Close is a no-op when there is no server object, and it may be called on a
 			// connection that is already closed.
-			if (uas == null) {	return;	}
-			if (uas.getConnected())
+			if (server == null) {	return;	}
+			if (server.getConnected())
 			{
-				uas.disconnect();
+				server.disconnect();
 			}
 			State = ConnectionState.Closed;
 		}
@@ -330,9 +330,9 @@ namespace Alravia.Data.UniversalDataProvider
 		public void ChangeDatabase(string database)
 		{
 			m_database = database;
-			if (uas == null) {	return;	}
-			uas.setDatabase(database);
-			uas.openDatabase(database);
+			if (server == null) {	return;	}
+			server.setDatabase(database);
+			server.openDatabase(database);
 		}
 
 		public IDbCommand CreateCommand()
@@ -357,13 +357,13 @@ namespace Alravia.Data.UniversalDataProvider
 
 		public IDbTransaction BeginTransaction()
 		{
-			uas.beginTrans();
+			server.beginTrans();
 			return new AlraviaTransaction(this);
 		}
 		
 		public IDbTransaction BeginTransaction(System.Data.IsolationLevel level)
 		{
-			uas.beginTrans();
+			server.beginTrans();
 			return new AlraviaTransaction(level, this);
 		}
 
@@ -373,7 +373,7 @@ namespace Alravia.Data.UniversalDataProvider
 	    
 		public string ReadTextFile(string filename)
 		{
-			return(uas.readTextFile(filename));
+			return(server.readTextFile(filename));
 		}
 
 		/// <summary>
@@ -381,49 +381,49 @@ namespace Alravia.Data.UniversalDataProvider
 		/// </summary>
 		public bool Execute(string cmd)
 		{
-			uas.execute(cmd);
-            bool err = uas.getErr();
+			server.execute(cmd);
+            bool err = server.getErr();
 			return ( ! err);
 		}
         
 		public object EvaluateObject(string cmd)
 		{
-			object obj = uas.evaluateObject(cmd);
+			object obj = server.evaluateObject(cmd);
 			return(obj);
 		}
 
 		public string EvaluateString(string cmd)
 		{
-			string value = uas.evaluateString(cmd);
+			string value = server.evaluateString(cmd);
 			return(value);
 		}
 
 		public double EvaluateDouble(string cmd)
 		{
-			double value = uas.evaluateDouble(cmd);
+			double value = server.evaluateDouble(cmd);
 			return(value);
 		}
 
 		public int EvaluateInt(string cmd)
 		{
-			int value = uas.evaluateInt(cmd);
+			int value = server.evaluateInt(cmd);
 			return(value);
 		}
 
 		public bool EvaluateBoolean(string cmd)
 		{
-			bool value = uas.evaluateBoolean(cmd);
+			bool value = server.evaluateBoolean(cmd);
 			return(value);
 		}
 
 		public System.DateTime EvaluateDate(string cmd)
 		{
-			System.DateTime value = uas.evaluateDate(cmd);
+			System.DateTime value = server.evaluateDate(cmd);
 			return(value);
 		}
 
 
-		internal AlraviaDatabase uas = null;
+		internal AlraviaDatabase server = null;
 		private string m_ConnectionString;
 		private int m_ConnectionTimeout = 0;
 		private ArrayList commands = new ArrayList();

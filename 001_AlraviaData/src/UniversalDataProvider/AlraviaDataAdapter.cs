@@ -56,7 +56,7 @@ namespace Alravia.Data.UniversalDataProvider
 		{
 			get
 			{
-				return m_connection.uas;
+				return m_connection.server;
 			}
 		}
 			  

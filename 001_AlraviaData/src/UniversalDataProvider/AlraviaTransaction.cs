@@ -54,7 +54,7 @@ namespace Alravia.Data.UniversalDataProvider
 		/// </summary>
 		public void Commit()
 		{
-			m_Connection.uas.commitTrans();
+			m_Connection.server.commitTrans();
 		}
 
 		/// <summary> Rolls back a transaction from a pending transaction.
@@ -62,12 +62,12 @@ namespace Alravia.Data.UniversalDataProvider
 		/// </summary>
 		public void  Rollback()
 		{
-			m_Connection.uas.rollbackTrans();
+			m_Connection.server.rollbackTrans();
 		}
 
 		public void Dispose()
 		{
-			m_Connection.uas.endTrans();
+			m_Connection.server.endTrans();
 		}
 	}
 }
