@@ -2463,7 +2463,7 @@ namespace Alravia.Data
 			for (i = 0; i < wa.dataBoundSQLcolumn.Count; i ++)
 			{
 				string column = (string) wa.dataBoundSQLcolumn[i];
-				int colnumber = System.Int32.Parse ((string) column);
+				int colnumber = System.Int32.Parse (column);
 				AlraviaDataBoundInterface component = (AlraviaDataBoundInterface) wa.dataBoundSQLcolumnTarget[i];
 				AlraviaComponentObjectInterface o = component.getComponentObjectInterface ();
 				cancel = false;
@@ -2880,7 +2880,7 @@ namespace Alravia.Data
 			for (i = 0; i < wa.dataBoundSQLcolumn.Count; i ++)
 			{
 				string column = (string) wa.dataBoundSQLcolumn[i];
-				int colnumber = System.Int32.Parse ((string) column);
+				int colnumber = System.Int32.Parse (column);
 				AlraviaDataBoundInterface component = (AlraviaDataBoundInterface) wa.dataBoundSQLcolumnTarget[i];
 				buffer = (string) component.getComponentObjectInterface().update ();
 				if (buffer != null)
@@ -3753,7 +3753,7 @@ namespace Alravia.Data
 				string column = (string) wa.dataBoundSQLcolumn[i];
 				if (column == null)
 					break;
-				int colnumber = System.Int32.Parse ((string) column);
+				int colnumber = System.Int32.Parse (column);
 				AlraviaDataBoundInterface component = (AlraviaDataBoundInterface) wa.dataBoundSQLcolumnTarget[i];
 				if (component.getDataNotify ())
 				{
@@ -3952,13 +3952,11 @@ namespace Alravia.Data
 			{
 				int len = rv.characterValue.Length;
 				byte[] localbuf = new byte[len + 1];
-				int j = 0;
 				int i = 0;
 				while (i < len)
 				{
-					localbuf[j] = ((byte) (rv.characterValue[i]));
+					localbuf[i] = (byte) rv.characterValue[i];
 					i ++;
-					j ++;
 				}
 				localbuf[len] = 0;
 				rv.numericValue = AlraviaMinLibrary.atof (localbuf);
@@ -4164,7 +4162,7 @@ namespace Alravia.Data
 			}
 			bool autolockflag = workarea[current].autolock;
 			workarea[current].autorefresh = false;
-			workarea[current].autolock = ! (workarea[current].autolock)?false:(applylock);
+			workarea[current].autolock = workarea[current].autolock && applylock;
 			rt = fetchrow ("SQL_FETCH_CURRENT", 0);
 			workarea[current].autolock = autolockflag;
 			if (rt < 0)
@@ -4225,7 +4223,7 @@ namespace Alravia.Data
 			{
 				rt = this.readCurrentRecord ( false, false);
 			}
-			datachanged = !(0 == comparefields (workarea[current].fields, workarea[current].editfields, (int) (workarea[current].fcount)));
+			datachanged = comparefields (workarea[current].fields, workarea[current].editfields, (int) (workarea[current].fcount)) != 0;
 			copyfields (workarea[current].fields, fields, (int) (workarea[current].fcount));
 			if (datachanged)
 				this.unlockOptimistic ();
@@ -4327,8 +4325,7 @@ namespace Alravia.Data
 		}
 		private int fetchCurrent ()
 		{
-			int rt = readCurrentRecord ( true, true);
-			return rt;
+			return readCurrentRecord ( true, true);
 		}
 		private int openTable (string tablealias, string options, string alias)
 		{
@@ -4356,8 +4353,7 @@ namespace Alravia.Data
 			AlraviaField[] fields = new AlraviaField[AlraviaServerInterface.MAX_FIELDS + 1];
 			for (rpos = 0; rpos < AlraviaServerInterface.MAX_FIELDS; rpos ++)
 			{
-				AlraviaField obj = new AlraviaField ();
-				fields[rpos] = obj;
+				fields[rpos] = new AlraviaField ();
 			}
 			onTransmit ();
 			rt = rsi.open_table (port, tablealias, openFlags, fields, alias);
@@ -4376,15 +4372,13 @@ namespace Alravia.Data
 			lfields = new AlraviaField[nfields + 1];
 			for (rpos = 0; rpos < nfields + 1; rpos ++)
 			{
-				AlraviaField obj = new AlraviaField ();
-				lfields[rpos] = obj;
+				lfields[rpos] = new AlraviaField ();
 			}
 			AlraviaField[] lefields;
 			lefields = new AlraviaField[nfields + 1];
 			for (rpos = 0; rpos < nfields + 1; rpos ++)
 			{
-				AlraviaField obj = new AlraviaField ();
-				lefields[rpos] = obj;
+				lefields[rpos] = new AlraviaField ();
 			}
 			copyfields (lfields, fields, nfields);
 			fields = null;
@@ -4476,8 +4470,7 @@ namespace Alravia.Data
 			AlraviaField[] fields = new AlraviaField[AlraviaServerInterface.MAX_FIELDS + 1];
 			for (rpos = 0; rpos < AlraviaServerInterface.MAX_FIELDS; rpos ++)
 			{
-				AlraviaField obj = new AlraviaField ();
-				fields[rpos] = obj;
+				fields[rpos] = new AlraviaField ();
 			}
 			onTransmit ();
 			rt = rsi.open_dynaset (port, sqlstatement, openFlags, fields, alias);
@@ -4496,15 +4489,13 @@ namespace Alravia.Data
 			lfields = new AlraviaField[nfields + 1];
 			for (rpos = 0; rpos < nfields + 1; rpos ++)
 			{
-				AlraviaField obj = new AlraviaField ();
-				lfields[rpos] = obj;
+				lfields[rpos] = new AlraviaField ();
 			}
 			AlraviaField[] lefields;
 			lefields = new AlraviaField[nfields + 1];
 			for (rpos = 0; rpos < nfields + 1; rpos ++)
 			{
-				AlraviaField obj = new AlraviaField ();
-				lefields[rpos] = obj;
+				lefields[rpos] = new AlraviaField ();
 			}
 			copyfields (lfields, fields, nfields);
 			fields = null;
@@ -4596,8 +4587,7 @@ namespace Alravia.Data
 			AlraviaField[] fields = new AlraviaField[AlraviaServerInterface.MAX_FIELDS + 1];
 			for (rpos = 0; rpos < AlraviaServerInterface.MAX_FIELDS; rpos ++)
 			{
-				AlraviaField objdef = new AlraviaField ();
-				fields[rpos] = objdef;
+				fields[rpos] = new AlraviaField ();
 			}
 			onTransmit ();
 			rt = rsi.open_snapshot (port, sqlstatement, openFlags, fields, alias);
@@ -4616,15 +4606,13 @@ namespace Alravia.Data
 			lfields = new AlraviaField[nfields + 1];
 			for (rpos = 0; rpos < nfields + 1; rpos ++)
 			{
-				AlraviaField objdef = new AlraviaField ();
-				lfields[rpos] = objdef;
+				lfields[rpos] = new AlraviaField ();
 			}
 			AlraviaField[] lefields;
 			lefields = new AlraviaField[nfields + 1];
 			for (rpos = 0; rpos < nfields + 1; rpos ++)
 			{
-				AlraviaField objdef = new AlraviaField ();
-				lefields[rpos] = objdef;
+				lefields[rpos] = new AlraviaField ();
 			}
 			copyfields (lfields, fields, nfields);
 			fields = null;
@@ -4946,7 +4934,7 @@ namespace Alravia.Data
 					buffer = new byte[newValue.Length + 1];
 					buflen = newValue.Length;
 					AlraviaMinLibrary.memcpy (buffer, newValue, buflen);
-					buffer[buflen] = (byte) 0;
+					buffer[buflen] = 0;
 					buflen ++;
 					boundVariables[boundfieldpos].characterValue = AlraviaSupportClass.ConvertToString (buffer, 0, 0, buflen);
 					break;
@@ -4963,7 +4951,7 @@ namespace Alravia.Data
 					fieldptr.value_Renamed = new byte[buflen + 1];
 				AlraviaMinLibrary.memcpy (fieldptr.value_Renamed, buffer, buflen);
 			}
-			fieldptr.value_Renamed[buflen] = (byte) 0;
+			fieldptr.value_Renamed[buflen] = 0;
 			boundVariables[boundfieldpos].value_Renamed = fieldptr.value_Renamed;
 			workarea[current].dirty = true;
 			setErr (false);
@@ -6497,12 +6485,8 @@ namespace Alravia.Data
 		}
 		private void compactVector (System.Collections.ArrayList v, string s)
 		{
-			ArrayList newVector;
-			System.Object nullValue;
-			newVector = v;
-			nullValue = NULL;
-			while (newVector.Contains (nullValue))
-				newVector.Remove (nullValue);
+			while (v.Contains (NULL))
+				v.Remove (NULL);
 			return ;
 		}
 		public string loadObject (AlraviaDataBoundInterface component, string table, string field, string type, string filename)
@@ -6539,9 +6523,9 @@ namespace Alravia.Data
 						select (tw + 1);
 						AlraviaVariable defaultVar = null;
 						if (!filename.StartsWith("$"))
-							defaultVar = (AlraviaVariable) this.evaluate ("default()");
+							defaultVar = this.evaluate ("default()");
 						AlraviaVariable retval;
-						retval = (AlraviaVariable) this.evaluate ("objectWrite('" + filename + "', " + field + ", .t.)");
+						retval = this.evaluate ("objectWrite('" + filename + "', " + field + ", .t.)");
 						select (savedworkarea + 1);
 						if (retval == null)
 							return null;
