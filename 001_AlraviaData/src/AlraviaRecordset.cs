@@ -425,11 +425,11 @@ namespace Alravia.Data
 		/// <summary>
 		/// Create a recordset bound to an existing work area of the specified database.
 		/// </summary>
-		public AlraviaRecordset(AlraviaDatabase uas, String source, string type, string options, int workarea)
+		public AlraviaRecordset(AlraviaDatabase server, String source, string type, string options, int workarea)
 		{
 			init();
-			dai = uas;
-			kaleidoscope = (AlraviaKaleidoscope) uas.getKaleidoscope();
+			dai = server;
+			kaleidoscope = (AlraviaKaleidoscope) server.getKaleidoscope();
 			dataSource = source;
 			dataSourceType = type;
 			dataSourceOptions = options;
@@ -503,7 +503,7 @@ namespace Alravia.Data
 				String name = kaleidoscope.fieldName(i).ToLower();
 				// Names are returned with only the first letter capitalized: "CUSTNAME" gives
 				// "Custname". An empty name throws here.
-				array[i - 1] = name.Substring(0, 1).ToUpper() + name.Substring(1, (name.Length) - (1));
+				array[i - 1] = name.Substring(0, 1).ToUpper() + name.Substring(1, name.Length - 1);
 			}
 
 			return array;
@@ -827,7 +827,7 @@ namespace Alravia.Data
 			this.kaleidoscope.selectRecordSet(this.recordSet);
 			Byte[] buf = (Byte[]) kaleidoscope.getObject(fieldname);
 			// An empty or null buffer makes this indexing throw; only a missing engine returns 0.
-			byte val = (byte) buf[0];
+			byte val = buf[0];
 			return val;
 		}
 
@@ -3527,12 +3527,10 @@ namespace Alravia.Data
 
 			AlraviaSupportClass.Tokenizer st = new AlraviaSupportClass.Tokenizer(s, sep);
 			System.String val = null;
-			int i = 0;
 			while(st.HasMoreTokens())
 			{
 				val = st.NextToken().Trim();
-				list.Add(new System.String(val.ToCharArray()));
-				i++;
+				list.Add(val);
 			}
 
 			System.String[] result = new System.String[list.Count];

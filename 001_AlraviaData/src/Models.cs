@@ -242,7 +242,7 @@ namespace Alravia.Data
 					int i = s.IndexOf('.');
 					if (i > 0)
 					{
-						s = s.Substring(0, (i) - (0));
+						s = s.Substring(0, i);
 					}
 				}
 				return s;
@@ -556,11 +556,11 @@ namespace Alravia.Data
 			}
 			if (buf != null && buf.Length == 8 && (buf[2] == ':') && buf[5] == ':')
 			{
-				String inBuf = buf.Substring(0,(2) - (0));
+				String inBuf = buf.Substring(0, 2);
 				hr = parseInt(inBuf);
-				inBuf = buf.Substring(3,(5) - (3));
+				inBuf = buf.Substring(3, 2);
 				min = parseInt(inBuf);
-				inBuf = buf.Substring(6,(8) - (6));
+				inBuf = buf.Substring(6, 2);
 				sec = parseInt(inBuf);
 				return new DateTime(1, 1, 1, hr, min,sec);
 			}
