@@ -948,8 +948,6 @@ namespace Alravia.Data
         /// <summary>Sets the Node Name for the AlraviaDatabase object.</summary>
         public virtual void setNodeName(String nodeName)
         {
-            // Copying through a char array makes a null argument throw here, not later during
-            // connect. The same applies to the setters below.
             this.nodeName = nodeName;
         }
 
@@ -1649,10 +1647,10 @@ namespace Alravia.Data
                 return;
             }
             // Uses the stored path. An empty value sends nothing.
-            String _set_path = getPath();
-            if (_set_path.Length > 0)
+            String currentPath = getPath();
+            if (currentPath.Length > 0)
             {
-                kaleidoscope.execute("set path to " + _set_path);
+                kaleidoscope.execute("set path to " + currentPath);
             }
         }
         private String path(String s)
@@ -1719,8 +1717,7 @@ namespace Alravia.Data
             for (i = 0, answer = 0; i < length; i++) {
                 c = temp[i];
                 if (c < '0' || c > '9') break;
-                digit = 0;
-                digit = (c - 48);
+                digit = c - '0';
                 answer = answer * 10 + digit;
             }
             return answer;

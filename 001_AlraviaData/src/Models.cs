@@ -199,7 +199,7 @@ namespace Alravia.Data
 				value_Renamed[i] = rv.value_Renamed[i];
 			}
 
-			value_Renamed[newlength] = (byte)(0);
+			value_Renamed[newlength] = 0;
 		}
 
 		public virtual string toString()
@@ -276,11 +276,11 @@ namespace Alravia.Data
 			}
 			else if (obj is Double)
 			{
-				return numericToString((double) ((System.Double) obj), 10, 2);
+				return numericToString((double) obj, 10, 2);
 			}
 			else if (obj is System.Int32)
 			{
-				return numericToString((int) ((System.Int32) obj), 10, 0);
+				return numericToString((int) obj, 10, 0);
 			}
 			else if (obj is DateTime)
 			{
@@ -346,7 +346,7 @@ namespace Alravia.Data
 				i++;
 			}
 
-			str[9] = (byte) 0;
+			str[9] = 0;
 
 			return AlraviaSupportClass.ConvertToString(str, 0, 8);
 		}
@@ -441,11 +441,11 @@ namespace Alravia.Data
 			}
 			else if (val is Double)
 			{
-				return new AlraviaVariable((double) ((System.Double) val));
+				return new AlraviaVariable((double) val);
 			}
 			else if (val is int)
 			{
-				return new AlraviaVariable((double) ((System.Int32) val));
+				return new AlraviaVariable((double) (int) val);
 			}
 			else if (val is bool)
 			{
@@ -613,8 +613,7 @@ namespace Alravia.Data
 			mmon = int.Parse(month.Trim());
 			myear = int.Parse(year.Trim());
 
-			DateTime cal = new DateTime(myear, mmon, mday, hr, min,sec);
-			return cal;
+			return new DateTime(myear, mmon, mday, hr, min,sec);
 		}
 
 		private static String normalizeDate(String buf)
@@ -781,17 +780,15 @@ namespace Alravia.Data
 		public static String dateToString(DateTime val, bool b)
 		{
 			byte[] str = new byte[11];
-			DateTime dCurrent;
-			dCurrent = val;
-			if (dCurrent == AlraviaMinLibrary.NULLDATE)
+			if (val == AlraviaMinLibrary.NULLDATE)
 			{
 				return "    -  -  ";
 			}
 
 			String day, month, year;
-			int mday = dCurrent.Day;
-			int mmon = dCurrent.Month;
-			int myear = dCurrent.Year;
+			int mday = val.Day;
+			int mmon = val.Month;
+			int myear = val.Year;
 
 			day = mday.ToString();
 			while (day.Length < 2)
@@ -836,7 +833,7 @@ namespace Alravia.Data
 				str[8 + i] = (byte) day[i];
 				i++;
 			}
-			str[10] = (byte) 0;
+			str[10] = 0;
 			return AlraviaSupportClass.ConvertToString(str, 0, 0, 10);
 		}
 
@@ -928,7 +925,7 @@ namespace Alravia.Data
 				{
 					tempbuf[length - 1] = (byte) '0';
 				}
-				tempbuf[length] = (byte) 0;
+				tempbuf[length] = 0;
 			}
 			else
 			{
@@ -987,7 +984,7 @@ namespace Alravia.Data
 					}
 					counter++;
 				}
-				tempbuf[length] = (byte) 0;
+				tempbuf[length] = 0;
 			}
 
 			retstr = new byte[length];
