@@ -48,7 +48,7 @@ namespace Alravia.Data
 				{
 					digit = (int) (val % 10);
 					val /= 10;
-					work[24 - i] = (byte) (digit + 48);
+					work[24 - i] = (byte) (digit + '0');
 				}
 								
 				k = 0;
@@ -66,12 +66,12 @@ namespace Alravia.Data
 					// Leading zeros become blanks, and the minus sign goes into the blank just
 					// before the first nonzero digit, where the field has one.
 					if (temp[k] == '0')
-						temp[k] = 32;
+						temp[k] = (byte) ' ';
 					else if (temp[k] != '0')
 					{
 						modeStart = false;
 						if (isNeg == true && k > 0)
-							temp[k - 1] = (byte) 45;
+							temp[k - 1] = (byte) '-';
 					}
 					k++;				
 				}
@@ -103,7 +103,7 @@ namespace Alravia.Data
 					{
 						digit = (int) (val % 10);
 						val /= 10;
-						work[24 - i] = (byte) (digit + 48);
+						work[24 - i] = (byte) (digit + '0');
 					}
 				}
 
@@ -127,7 +127,7 @@ namespace Alravia.Data
 							temp[k - 1] = (byte) '0';
 
 						if (isNeg == true && k > 1)
-							temp[k - 2] = (byte) 45;
+							temp[k - 2] = (byte) '-';
 
 						modeStart = false;
 						// Clears the sign so a nonzero fraction digit does not place a second
@@ -135,7 +135,7 @@ namespace Alravia.Data
 						isNeg = false;
 					}
 					else if (temp[k] == '0')
-						temp[k] = 32;
+						temp[k] = (byte) ' ';
 					else if (temp[k] != '0')
 					{						
 						modeStart = false;

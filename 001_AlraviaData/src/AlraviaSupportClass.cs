@@ -26,13 +26,13 @@ namespace Alravia.Data
 		public static string ConvertToString(sbyte[] b, int offset, int filler, int len) 
 		{
 			int i;
-			System.Text.StringBuilder StringBuffer = new System.Text.StringBuilder();
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
 			for (i = offset; i < len; i++)
 			{
-				StringBuffer.Append((char)b[i]);
+				buffer.Append((char)b[i]);
 			}
-			return StringBuffer.ToString();
+			return buffer.ToString();
 		}
 
 		/// <summary>
@@ -47,13 +47,13 @@ namespace Alravia.Data
 		public static string ConvertToString(sbyte[] b, int offset, int len) 
 		{
 			int i;
-			System.Text.StringBuilder StringBuffer = new System.Text.StringBuilder();
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
 			for (i = offset; i < len; i++)
 			{
-				StringBuffer.Append((char)b[i]);
+				buffer.Append((char)b[i]);
 			}
-			return StringBuffer.ToString();
+			return buffer.ToString();
 		}
 
 		/// <summary>
@@ -69,13 +69,13 @@ namespace Alravia.Data
 		public static string ConvertToString(byte[] b, int offset, int filler, int len) 
 		{
 			int i;
-			System.Text.StringBuilder StringBuffer = new System.Text.StringBuilder();
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
 			for (i = offset; i < len; i++)
 			{
-				StringBuffer.Append((char)b[i]);
+				buffer.Append((char)b[i]);
 			}
-			return StringBuffer.ToString();
+			return buffer.ToString();
 		}
 
 		/// <summary>
@@ -90,13 +90,13 @@ namespace Alravia.Data
 		public static string ConvertToString(byte[] b, int offset, int len) 
 		{
 			int i;
-			System.Text.StringBuilder StringBuffer = new System.Text.StringBuilder();
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
 			for (i = offset; i < len; i++)
 			{
-				StringBuffer.Append((char)b[i]);
+				buffer.Append((char)b[i]);
 			}
-			return StringBuffer.ToString();
+			return buffer.ToString();
 		}
 
 		/// <summary>
@@ -109,13 +109,13 @@ namespace Alravia.Data
 		public static string extractString(byte[] b, int offset, int len) 
 		{
 			int i;
-			System.Text.StringBuilder StringBuffer = new System.Text.StringBuilder();
+			System.Text.StringBuilder buffer = new System.Text.StringBuilder();
 
 			for (i = offset; i < offset + len; i++)
 			{
-				StringBuffer.Append((char)b[i]);
+				buffer.Append((char)b[i]);
 			}
-			return StringBuffer.ToString();
+			return buffer.ToString();
 		}
 
 		/// <summary>
@@ -207,8 +207,8 @@ namespace Alravia.Data
 		/// <returns>Un objeto con el serializado</returns>
 		public static System.Object Deserialize(BinaryReader binaryReader) 
 		{
-			BinaryFormatter binaryFormatter1 = new BinaryFormatter();
-			return binaryFormatter1.Deserialize(binaryReader.BaseStream);
+			BinaryFormatter binaryFormatter = new BinaryFormatter();
+			return binaryFormatter.Deserialize(binaryReader.BaseStream);
 		}
 
 		/// <summary>
