@@ -142,7 +142,6 @@ namespace Alravia.Data.UniversalDataProvider
 			m_pool = false;
 			m_logging = false;
 			m_logfile = "";
-			m_gateway = "";
 
 			parseConnectionString(cs);
 
