@@ -17,7 +17,7 @@ namespace Alravia.Data
 		/// <summary>
 		/// Returns whether the property was accepted.
 		/// </summary>
-		bool setProperty(string propertyName, object value_Renamed);
+		bool setProperty(string propertyName, object value);
 		object getProperty(string propertyName);
 		/// <summary>
 		/// Arguments are passed positionally in argv; the result is whatever the method returns,
@@ -31,7 +31,7 @@ namespace Alravia.Data
 		/// <summary>
 		/// Writes code for this component to the given writer; header is supplied by the caller.
 		/// </summary>
-		bool codeGenerate(StreamWriter out_Renamed, string header);
+		bool codeGenerate(StreamWriter writer, string header);
 		void setValue(string val);
 		Control getAwtComponent();
 		ContainerControl getAwtContainer();
@@ -125,9 +125,9 @@ namespace Alravia.Data
 		/// <summary>
 		/// Registers another component for a named event; fireEvent raises that event by name.
 		/// </summary>
-		void addListener(AlraviaComponentObjectInterface object_Renamed, String event_Renamed);
-		void removeListener(AlraviaComponentObjectInterface object_Renamed, String event_Renamed);
-		void fireEvent(String event_Renamed);
+		void addListener(AlraviaComponentObjectInterface listener, String eventName);
+		void removeListener(AlraviaComponentObjectInterface listener, String eventName);
+		void fireEvent(String eventName);
 		int msgBox(string message);
 		int msgBox(string message, string title);
 		/// <summary>

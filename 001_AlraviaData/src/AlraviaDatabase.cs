@@ -911,14 +911,14 @@ namespace Alravia.Data
 
         /// <summary>Set the content of a memory variable.</summary>
         /// <returns> 0 if successful, -1 of failure;</returns>
-        public virtual int setMemoryVariable(String name, System.Object value_Renamed)
+        public virtual int setMemoryVariable(String name, System.Object value)
         {
             getKaleidoscope();
             if (kaleidoscope == null)
             {
                 return -1;
             }
-            return kaleidoscope.setMemoryVariable(name, value_Renamed);
+            return kaleidoscope.setMemoryVariable(name, value);
         }
 
         /// <summary>Gets the DataSource passed to the connect method.</summary>
