@@ -6,7 +6,7 @@ namespace Alravia.Data
 {
 	public abstract partial class AlraviaDataAgent
 	{
-		static bool NULL = false;
+		static bool REMOVED = false;
 		private const string ERR_INCOMPATIBLE_VERSION = "Incompatible remote server version ";
 		private const string ERR_NOT_CONNECTED = "Not connected to a server";
 		private const string ERR_SERVER_DOWN = "Server not responding";
@@ -236,12 +236,11 @@ namespace Alravia.Data
 				System.Console.WriteLine (e.StackTrace);
 				return "";
 			}
-			string local_host = hostName;
 			int position;
-			position = local_host.IndexOf ("/");
+			position = hostName.IndexOf ("/");
 			if (position < 0)
 				return "";
-			localHost = local_host.Substring (position + 1);
+			localHost = hostName.Substring (position + 1);
 			return localHost;
 		}
 		public virtual void disconnect ()
@@ -6409,8 +6408,8 @@ namespace Alravia.Data
 				System.Object target = this.dataBoundVariableTarget[i];
 				if (target == (object) component)
 				{
-					this.dataBoundVariable[i] = NULL;
-					this.dataBoundVariableTarget[i] = NULL;
+					this.dataBoundVariable[i] = REMOVED;
+					this.dataBoundVariableTarget[i] = REMOVED;
 					compacted = true;
 				}
 			}
@@ -6430,8 +6429,8 @@ namespace Alravia.Data
 						System.Object target = wa.dataBoundFieldTarget[i];
 						if (target == (object) component)
 						{
-							wa.dataBoundField[i] = NULL;
-							wa.dataBoundFieldTarget[i] = NULL;
+							wa.dataBoundField[i] = REMOVED;
+							wa.dataBoundFieldTarget[i] = REMOVED;
 							compacted = true;
 						}
 					}
@@ -6453,8 +6452,8 @@ namespace Alravia.Data
 						System.Object target = wa.dataBoundSQLcolumnTarget[i];
 						if (target == (object) component)
 						{
-							wa.dataBoundSQLcolumn[i] = NULL;
-							wa.dataBoundSQLcolumnTarget[i] = NULL;
+							wa.dataBoundSQLcolumn[i] = REMOVED;
+							wa.dataBoundSQLcolumnTarget[i] = REMOVED;
 							compacted = true;
 						}
 					}
@@ -6485,8 +6484,8 @@ namespace Alravia.Data
 		}
 		private void compactVector (System.Collections.ArrayList v, string s)
 		{
-			while (v.Contains (NULL))
-				v.Remove (NULL);
+			while (v.Contains (REMOVED))
+				v.Remove (REMOVED);
 			return ;
 		}
 		public string loadObject (AlraviaDataBoundInterface component, string table, string field, string type, string filename)
