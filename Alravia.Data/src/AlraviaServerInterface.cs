@@ -3301,13 +3301,7 @@ namespace Alravia.Data
 			{
 				return s;
 			}
-			byte[] bytes = new byte[s.Length];
-			int i = 0;
-			while (i < s.Length)
-			{
-				bytes[i] = (byte) s[i];
-				i++;
-			}
+			byte[] bytes = AlraviaSupportClass.ToByteArray(s);
 			DesCipher cipher = new DesCipher("KEY_HERE");
 			byte[] cipherText = cipher.encrypt(bytes);
 			return toHexBuffer(cipherText);
@@ -3315,13 +3309,7 @@ namespace Alravia.Data
 
 		private string decrypt(string s)
 		{
-			byte[] bytes = new byte[s.Length];
-			int i = 0;
-			while (i < s.Length)
-			{
-				bytes[i] = (byte) s[i];
-				i++;
-			}
+			byte[] bytes = AlraviaSupportClass.ToByteArray(s);
 			DesCipher cipher = new DesCipher("KEY_HERE");
 			byte[] plainText = cipher.decrypt(bytes);
 			return AlraviaSupportClass.ConvertToString(plainText, 0, 0, s.Length);

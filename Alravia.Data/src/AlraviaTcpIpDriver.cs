@@ -440,17 +440,9 @@ namespace Alravia.Data
 
 		private int SendFtpServerCommand(string Command)
 		{
-			sbyte[] SendBuffPtr = new sbyte [Command.Length];
-			int i = 0;
-			while (i < Command.Length)
-			{
-				SendBuffPtr[i] = (sbyte) Command[i];
-				i++;
-			}
-
 			try
 			{
-				ftpout.Write(AlraviaSupportClass.ToByteArray(SendBuffPtr), 0, Command.Length);
+				ftpout.Write(AlraviaSupportClass.ToByteArray(Command), 0, Command.Length);
 				ftpout.Flush();
 			}
 			catch (Exception)
