@@ -56,8 +56,10 @@ namespace Alravia.Tests
 			c.Open();
 			Assert.Equal(ConnectionState.Open, c.State);
 			Assert.Equal(5, c.EvaluateInt("M->answer"));
+			c.logMessage("[stocktake]", "counted 42 crates");
 			c.Close();
 			string text = File.ReadAllText(log);
+			Assert.Contains("RSI: **** counted 42 crates ****", text);
 			Assert.Contains("PKT_TYPE_CONNECT", text);
 			Assert.DoesNotContain(ServerFixture.User, text);
 		}
@@ -102,6 +104,11 @@ namespace Alravia.Tests
 		public void NonQueriesScalarsAndParameters()
 		{
 			Assert.Null(new AlraviaCommand("SELECT name FROM customer WHERE custno = 99", connection).ExecuteScalar());
+			Assert.Equal(ConnectionState.Closed, connection.State);
+			Exception failed = Assert.Throws<InvalidOperationException>(() => new AlraviaCommand("INSERT INTO customer VALUES (,,)", connection).ExecuteNonQuery());
+			Assert.Contains("syntax error", failed.Message);
+			failed = Assert.Throws<InvalidOperationException>(() => new AlraviaCommand("INSERT INTO customer VALUES (,,)", connection).ExecuteReader());
+			Assert.Contains("syntax error", failed.Message);
 			Assert.Equal(ConnectionState.Closed, connection.State);
 			connection.Open();
 			AlraviaCommand insert = new AlraviaCommand("INSERT INTO customer (custno, name, balance, joined, active) VALUES (@cust_no, @name, @bal1, @joined, @active)", connection);

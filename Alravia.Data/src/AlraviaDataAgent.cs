@@ -4790,7 +4790,7 @@ namespace Alravia.Data
 		}
 		public void logMessage (string msgident, string msgtext)
 		{
-			rsi.logmsg (msgtext, msgident);
+			rsi.logmsg (msgident, msgtext);
 			setErr (false);
 		}
 		public AlraviaVariable getValue ()

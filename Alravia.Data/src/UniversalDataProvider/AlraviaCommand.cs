@@ -303,8 +303,9 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
         int ans = m_connection.server.SQLexecute(m_preparedcmdtext);
 		if (ans < 0)
 		{
+            string message = m_connection.server.getErrMessage();
             closeConnection();
-            throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.server.getErrMessage() + "]");
+            throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + message + "]");
         }
 		affected = m_connection.server.sqlcnt();
         return affected;
@@ -336,8 +337,9 @@ public class AlraviaCommand : System.ComponentModel.Component, System.Data.IDbCo
 		// Failure is detected through the server error flag rather than through a return value.
 		if (m_connection.server.getErr())
 		{
+			string message = m_connection.server.getErrMessage();
 			closeConnection();
-			throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + m_connection.server.getErrMessage() + "]");
+			throw new System.InvalidOperationException("[AlraviaCommand.ExecuteNonQuery] Update Failed:\r\n" + m_preparedcmdtext + " [Server Error - " + message + "]");
 		}
 		affected = m_connection.server.sqlcnt();
 		// Closes the connection only if this call opened it.
